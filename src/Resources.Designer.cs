@@ -1135,6 +1135,15 @@ namespace Alvovio.BackupExec.SSRSeqDlgs {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to {5F5EF5EB-47BF-4717-A244-83EF3E63B335}.
+        /// </summary>
+        internal static string string_SSR_GUID {
+            get {
+                return ResourceManager.GetString("string_SSR_GUID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to YOU CANNOT INSTALL OR REMOVE ANY COMPONENT OF BACKUP EXEC SYSTEM RECOVERY WHEN A DOWNLOAD JOB CREATED BY A USING BACKUP EXEC SYSTEM RECOVERY 2010 OPTION APPLIANCE IS RUNNING IN THE BACKGROUND. ANY COMPONENT INSTALLATION WHEN A DOWNLOAD JOB IS RUNNING IN THE BACKGROUND WILL ONLY RESULT IN THE UPGRADE OF PRODUCTS. PLEASE MAKE THE SELECTION AFTER THE COMPLETION OF THE RUNNING DOWNLOAD JOB&quot;.
         /// </summary>
         internal static string string_SSR_COMMANDLINEFEATURERROR {

@@ -65,7 +65,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
 					strInstallDirValue = "";
 
-					string strAssemblyName = Assembly.GetAssembly(GetType()).GetFile("SSRSeqDlgs.dll").Name;
+					string strAssemblyName = Assembly.GetAssembly(GetType()).Location;
 					FileVersionInfo info = FileVersionInfo.GetVersionInfo(strAssemblyName);
 					strMajorVersion = info.FileMajorPart.ToString(CultureInfo.InvariantCulture);
 					// The key tracks the major file version of SSRSeqDlgs.dll, so a major part of

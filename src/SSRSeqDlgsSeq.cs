@@ -75,7 +75,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         public SSRSeqDlgsSeq()
         {
             // Get the path of the dll so we don't rely on the CurrentDirectory/AppPath.
-            String strFile = Assembly.GetAssembly(this.GetType()).GetFile("SSRSeqDlgs.dll").Name;
+            String strFile = Assembly.GetAssembly(this.GetType()).Location;
             System.Diagnostics.FileVersionInfo pVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(strFile);
             String strCurrentProductVersion = pVersionInfo.FileVersion;
             String strCurrentMediaMSIver = "";
@@ -372,7 +372,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             try
             {
                 // Get the path of the dll so we don't rely on the CurrentDirectory/AppPath.
-                string strFile = Assembly.GetAssembly(this.GetType()).GetFile("SSRSeqDlgs.dll").Name;
+                string strFile = Assembly.GetAssembly(this.GetType()).Location;
                 System.Diagnostics.FileVersionInfo fVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(strFile);
                 pVersionInfo = fVersionInfo.FileVersion;
             }

@@ -1,0 +1,92 @@
+using System.Text;
+using System.Windows.Forms;
+
+using Alvovio.IFrameSDK.Iframe2;
+
+namespace Alvovio.BackupExec.SSRSeqDlgs
+{
+    /// <summary>
+    /// The summary shown before anything changes: what is about to happen, the folder and the
+    /// chosen features. It is never skipped.
+    /// </summary>
+    public class DlgBEInstallReady : BaseDialog
+    {
+        private System.Windows.Forms.TextBox textBoxSummary;
+
+        public DlgBEInstallReady()
+        {
+            InitializeComponent();
+            StatusText = Resources.string_BESUMMARYTITLE;
+        }
+
+        public override int OnShow()
+        {
+            StringBuilder summary = new StringBuilder();
+            bool bUninstall = m_sharedData.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_UNINSTALL);
+            string strAction = "Install";
+            if (bUninstall)
+            {
+                strAction = "Remove";
+            }
+            else if (m_sharedData.GetBool(SSRInstallDefines.SSR_BOOL_INSTALL_REPAIR_MODE))
+            {
+                strAction = "Repair";
+            }
+            else if (m_sharedData.GetBool(SSRInstallDefines.SSR_BOOL_INSTALL_ADDOPTIONS_MODE))
+            {
+                strAction = "Change features";
+            }
+            summary.AppendLine(strAction + ": " + Resources.string_PRODUCT_NAME);
+
+            if (!bUninstall)
+            {
+                summary.AppendLine();
+                summary.AppendLine(Resources.string_RA_DESFOLDER_INFO);
+                summary.AppendLine("    " + m_sharedData.GetString(SSRInstallDefines.SWITCH_DEST));
+                summary.AppendLine();
+                summary.AppendLine(Resources.string_BE_OPTIONS);
+                SSRInstInfo serialInformation = (SSRInstInfo)m_sharedData.GetObject(SSRInstallDefines.SSR_INSTALL_INFO);
+                foreach (FeatureItem feature in serialInformation.featureList)
+                {
+                    if (feature.IsInstalling)
+                    {
+                        summary.AppendLine("    " + feature.FeatureName);
+                    }
+                }
+            }
+            textBoxSummary.Text = summary.ToString();
+            Logger.Log_Write("Summary: " + textBoxSummary.Text);
+            return 0;
+        }
+
+        public override bool Pass()
+        {
+            return false;
+        }
+
+        private void InitializeComponent()
+        {
+            this.textBoxSummary = new System.Windows.Forms.TextBox();
+            this.SuspendLayout();
+            // 
+            // textBoxSummary
+            // 
+            this.textBoxSummary.Location = new System.Drawing.Point(10, 10);
+            this.textBoxSummary.Multiline = true;
+            this.textBoxSummary.Name = "textBoxSummary";
+            this.textBoxSummary.ReadOnly = true;
+            this.textBoxSummary.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.textBoxSummary.Size = new System.Drawing.Size(475, 310);
+            this.textBoxSummary.TabStop = false;
+            // 
+            // DlgBEInstallReady
+            // 
+            this.AlreadyShown = true;
+            this.Controls.Add(this.textBoxSummary);
+            this.Name = "DlgBEInstallReady";
+            this.Size = new System.Drawing.Size(495, 330);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}

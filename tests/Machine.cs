@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SSRSeqDlgs.Tests
+{
+    /// <summary>The stand-in machine of stubs/machine.sh, and setup.exe of the built kit run on it.</summary>
+    public class Machine
+    {
+        public static readonly string Root = FindRoot();
+        public static readonly string Bin = Path.Combine(Root, "out/kit/SSRx64/Bin");
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "ssr-" + Guid.NewGuid().ToString("N"));
+        private readonly Dictionary<string, string> env = new Dictionary<string, string>();
+
+        public Machine(string state = "installed")
+        {
+            string exports = Start("bash", Path.Combine(Root, "stubs/machine.sh") + " " + Dir + " " + state, null);
+            foreach (Match m in Regex.Matches(exports, @"(\w+)='?([^' ]*)'?"))
+            {
+                env[m.Groups[1].Value] = m.Groups[2].Value;
+            }
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "build.sh"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        public string Temp { get { return Path.Combine(Dir, "temp"); } }
+        public string Log { get { string f = Path.Combine(Temp, "SSRSetup.log"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
+        public string Products { get { return File.ReadAllText(Path.Combine(Dir, "products.txt")); } }
+        public string Output { get; private set; }
+
+        private string Start(string file, string args, Dictionary<string, string> vars)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
+            if (vars != null) foreach (KeyValuePair<string, string> v in vars) psi.EnvironmentVariables[v.Key] = v.Value;
+            using (Process p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(120000)) { p.Kill(); throw new TimeoutException(file + " " + args); }
+                LastExitCode = p.ExitCode;
+                return output;
+            }
+        }
+
+        private int LastExitCode;
+
+        /// <summary>Runs setup with the switches; its exit code as the host logs it whole.</summary>
+        public int Run(params string[] switches)
+        {
+            string args = "\"" + Path.Combine(Bin, "setup.exe") + "\"";
+            foreach (string s in switches) args += " \"" + s + "\"";
+            Output = Start("mono", args, env);
+            Match m = Regex.Match(Log, @"Setup exit code: (-?\d+)\s*$");
+            return m.Success ? int.Parse(m.Groups[1].Value) : LastExitCode;
+        }
+
+        /// <summary>The value that the host last logged for a shared data key, or null.</summary>
+        public string Shared(string key)
+        {
+            MatchCollection all = Regex.Matches(Log, "SharedData " + Regex.Escape(key) + "=(.*)");
+            return all.Count == 0 ? null : all[all.Count - 1].Groups[1].Value.TrimEnd('\r');
+        }
+
+        /// <summary>Sets an HKLM value in the machine's registry, in Mono's layout.</summary>
+        public void SetValue(string key, string name, string type, string value)
+        {
+            string dir = Path.Combine(Dir, "reg/LocalMachine", key.ToLowerInvariant().Replace('\\', '/'));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "values.xml");
+            string xml = File.Exists(file) ? File.ReadAllText(file).Replace("</values>", "") : "<values>\n";
+            xml = Regex.Replace(xml, "<value name=\"" + Regex.Escape(name) + "\"\\s*type=\"[^\"]*\">[^<]*</value>\\n?", "");
+            File.WriteAllText(file, xml + "<value name=\"" + name + "\"\ntype=\"" + type + "\">" + System.Security.SecurityElement.Escape(value) + "</value>\n</values>\n");
+        }
+
+        public string GetValue(string key, string name)
+        {
+            string file = Path.Combine(Dir, "reg/LocalMachine", key.ToLowerInvariant().Replace('\\', '/'), "values.xml");
+            Match m = Regex.Match(File.Exists(file) ? File.ReadAllText(file) : "", "<value name=\"" + Regex.Escape(name) + "\"\\s*type=\"[^\"]*\">([^<]*)</value>");
+            return m.Success ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+    }
+}
