@@ -11,7 +11,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
     /// </summary>
     public class DlgBEInstallReady : BaseDialog
     {
-        private System.Windows.Forms.TextBox textBoxSummary;
+        private System.Windows.Forms.Label labelSummary;
 
         public DlgBEInstallReady()
         {
@@ -46,16 +46,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 summary.AppendLine();
                 summary.AppendLine(Resources.string_BE_OPTIONS);
                 SSRInstInfo serialInformation = (SSRInstInfo)m_sharedData.GetObject(SSRInstallDefines.SSR_INSTALL_INFO);
+                // Entry 0 is the product itself.
                 foreach (FeatureItem feature in serialInformation.featureList)
                 {
-                    if (feature.IsInstalling)
+                    if (feature != serialInformation.featureList[0] && feature.IsInstalling)
                     {
                         summary.AppendLine("    " + feature.FeatureName);
                     }
                 }
             }
-            textBoxSummary.Text = summary.ToString();
-            Logger.Log_Write("Summary: " + textBoxSummary.Text);
+            labelSummary.Text = summary.ToString();
+            Logger.Log_Write("Summary: " + labelSummary.Text);
             return 0;
         }
 
@@ -66,23 +67,19 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         private void InitializeComponent()
         {
-            this.textBoxSummary = new System.Windows.Forms.TextBox();
+            this.labelSummary = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
-            // textBoxSummary
+            // labelSummary
             // 
-            this.textBoxSummary.Location = new System.Drawing.Point(10, 10);
-            this.textBoxSummary.Multiline = true;
-            this.textBoxSummary.Name = "textBoxSummary";
-            this.textBoxSummary.ReadOnly = true;
-            this.textBoxSummary.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.textBoxSummary.Size = new System.Drawing.Size(475, 310);
-            this.textBoxSummary.TabStop = false;
+            this.labelSummary.Location = new System.Drawing.Point(10, 10);
+            this.labelSummary.Name = "labelSummary";
+            this.labelSummary.Size = new System.Drawing.Size(475, 310);
             // 
             // DlgBEInstallReady
             // 
             this.AlreadyShown = true;
-            this.Controls.Add(this.textBoxSummary);
+            this.Controls.Add(this.labelSummary);
             this.Name = "DlgBEInstallReady";
             this.Size = new System.Drawing.Size(495, 330);
             this.ResumeLayout(false);

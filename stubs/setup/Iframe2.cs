@@ -235,7 +235,7 @@ namespace Alvovio.IFrameSDK.Iframe2
             Control[] rows = { estimatedTimeHeader, overallStatus, totalBar, actionTitle, actionDescription, actionBar };
             for (int i = 0; i < rows.Length; i++)
             {
-                rows[i].SetBounds(10, 10 + i * 30, 440, 24);
+                rows[i].SetBounds(10, i == 0 ? 10 : 24 + i * 30, 440, i == 0 ? 38 : 24);
                 Controls.Add(rows[i]);
             }
             refresh.Interval = 200;

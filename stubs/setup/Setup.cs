@@ -143,9 +143,9 @@ namespace Alvovio.IFrameSDK
             Attach(sd, dialogs, this);
             ClientSize = new Size(520, 470);
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            status.SetBounds(10, 8, 500, 22);
+            status.SetBounds(10, 6, 500, 36);
             status.Font = new Font(Font, FontStyle.Bold);
-            subTitle.SetBounds(10, 32, 500, 30);
+            subTitle.SetBounds(10, 42, 500, 22);
             page.SetBounds(10, 66, 500, 350);
             print.SetBounds(10, 428, 90, 30);
             back.SetBounds(230, 428, 90, 30);
