@@ -47,12 +47,12 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         private void InitTelemetryItems()
         {
-            // When /DISABLETELEMETRY: is present and the stored choice is false, the box is
-            // cleared so the default tick does not turn it back on.
+            // With /DISABLETELEMETRY: present, a previously stored true is overridden by clearing
+            // the box.
             bool TelemetrySwitch = m_sharedData.GetBool("/TELEMETRY_SELECTED:");
             if (m_sharedData.stringDictionary.ContainsKey("/DISABLETELEMETRY:"))
             {
-                if (!TelemetrySwitch)
+                if (TelemetrySwitch)
                 {
                     this.telemetryCheckBoxWelcome.Checked = false;
                 }

@@ -47,10 +47,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         public override int OnShow()
         {
-            // A remove-all switch selects the program-only option here.
+            // A remove-all switch selects removing the program and its data here.
             if (m_sharedData.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_REMOVEALL))
             {
-                this.removeBEOnly.Checked = true;
+                this.removeBEandData.Checked = true;
             }
             return base.OnShow();
         }

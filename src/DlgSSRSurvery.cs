@@ -177,17 +177,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// <returns>0 on success and non-zero on failure</returns>
         public override int SaveParamsToSharedData()
         {
-            // This stores the skip checkbox's Checked state under the participate key.
-            m_sharedData.SetBool("SSR_BOOL_PARTICIPATE_SURVEY", this.skipSurveyCheckBox.Checked);
+            // Taking part is the skip checkbox left clear.
+            m_sharedData.SetBool("SSR_BOOL_PARTICIPATE_SURVEY", !this.skipSurveyCheckBox.Checked);
             // If the survey is skipped, no survey strings are written, and any earlier values in
             // shared data stay as they were.
             if (!this.skipSurveyCheckBox.Checked)
             {
                 // The comment is cut when it is longer than 250 characters. For example, a
-                // 300-character comment keeps its first 249 characters.
+                // 300-character comment keeps its first 250 characters.
                 if (rtbBEExperience.Text.Length > 250)
                 {
-                    rtbBEExperience.Text = rtbBEExperience.Text.Substring(0, 249);
+                    rtbBEExperience.Text = rtbBEExperience.Text.Substring(0, 250);
                 }
                 // Ratings are stored as score strings, not display text. For example, "10 -
                 // Extremely Likely" becomes "10".
