@@ -13,16 +13,23 @@ namespace SSRSeqDlgs.Tests
     {
         public static readonly string Root = FindRoot();
         public static readonly string Bin = Path.Combine(Root, "out/kit/SSRx64/Bin");
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "ssr-" + Guid.NewGuid().ToString("N"));
+        public readonly string Dir;
         private readonly Dictionary<string, string> env = new Dictionary<string, string>();
 
-        public Machine(string state = "installed")
+        public Machine(string state = "installed", string dir = null)
         {
+            Dir = dir ?? Path.Combine(Path.GetTempPath(), "ssr-" + Guid.NewGuid().ToString("N"));
             string exports = Start("bash", Path.Combine(Root, "stubs/machine.sh") + " " + Dir + " " + state, null);
             foreach (Match m in Regex.Matches(exports, @"(\w+)='?([^' ]*)'?"))
             {
                 env[m.Groups[1].Value] = m.Groups[2].Value;
             }
+        }
+
+        /// <summary>Makes this the machine that the test process itself runs on.</summary>
+        public void UseInThisProcess()
+        {
+            foreach (KeyValuePair<string, string> v in env) Environment.SetEnvironmentVariable(v.Key, v.Value);
         }
 
         private static string FindRoot()
