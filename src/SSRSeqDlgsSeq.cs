@@ -688,8 +688,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             }
                             // Drops the last two folders of the startup path. Example:
                             // E:\Kit\SSR32\Bin becomes E:\Kit, the media root checked below.
-                            strStartUpPath = strStartUpPath.Substring(0, strStartUpPath.LastIndexOf('\\'));
-                            strStartUpPath = strStartUpPath.Substring(0, strStartUpPath.LastIndexOf('\\'));
+                            strStartUpPath = strStartUpPath.Substring(0, strStartUpPath.LastIndexOf(Path.DirectorySeparatorChar));
+                            strStartUpPath = strStartUpPath.Substring(0, strStartUpPath.LastIndexOf(Path.DirectorySeparatorChar));
                             String strMediaKey = strStartUpPath;
                             strMediaKey = strMediaKey.TrimEnd('\\');
                             // The media root is recorded only when both platform setups and the

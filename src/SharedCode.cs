@@ -298,8 +298,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
             try
             {
-                // OpenRemoteBaseKey with an empty machine name opens the local HKLM.
-                RegistryKey keyBaseKe = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+                // OpenBaseKey opens the local HKLM (OpenRemoteBaseKey is not in Mono).
+                RegistryKey keyBaseKe = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
                 if (keyBaseKe.OpenSubKey(regKeyPath) == null)
                 {
                     keyBaseKe = keyBaseKe.CreateSubKey(regKeyPath);
@@ -316,7 +316,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 // LastUsedSource has the form "n;<index>;<path>", pointing at the entry written
                 // above.
                 string strSourceVal = "n;" + mediaPan.ToString() + ";" + szPath;
-                keyBaseKe = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+                keyBaseKe = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
                 if (keyBaseKe.OpenSubKey(regKeyPath) == null)
                 {

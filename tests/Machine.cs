@@ -39,6 +39,23 @@ namespace SSRSeqDlgs.Tests
             return dir;
         }
 
+        public const string ProductCode = "{5F5EF5EB-47BF-4717-A244-83EF3E63B335}";
+        public const string UpgradeCode = "{D0BCC62F-0440-40DC-8189-62C9A2766D0D}";
+        public const string AllFeatures = "Agent,Console,GRO,Push,Browser,Gear,LiveUpdate";
+        public static readonly string Package = Path.Combine(Root, "out/kit/SSRx64/Install/Media/Alvovio System Recovery.msi");
+        /// <summary>The product's cached-media folder (GetMaintenancePath).</summary>
+        public const string Cache = "/usr/share/Alvovio/Alvovio System Recovery/" + ProductCode;
+        public string SetupExe = Path.Combine(Bin, "setup.exe");
+
+        /// <summary>A product registration line of the Windows Installer stand-in.</summary>
+        public static string Product(string code, string upgrade, string version, string installed = AllFeatures, string package = null)
+        {
+            return string.Join("\t", new[] { "product", code, upgrade, version, "Alvovio System Recovery", "\\Alvovio\\", package ?? Package, installed, AllFeatures });
+        }
+
+        public void SetProducts(params string[] lines) { File.WriteAllText(Path.Combine(Dir, "products.txt"), string.Join("\n", lines) + "\n"); }
+        public void SetEnv(string name, string value) { env[name] = value; }
+
         public string Temp { get { return Path.Combine(Dir, "temp"); } }
         public string Log { get { string f = Path.Combine(Temp, "SSRSetup.log"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
         public string Products { get { return File.ReadAllText(Path.Combine(Dir, "products.txt")); } }
@@ -62,7 +79,7 @@ namespace SSRSeqDlgs.Tests
         /// <summary>Runs setup with the switches; its exit code as the host logs it whole.</summary>
         public int Run(params string[] switches)
         {
-            string args = "\"" + Path.Combine(Bin, "setup.exe") + "\"";
+            string args = "\"" + SetupExe + "\"";
             foreach (string s in switches) args += " \"" + s + "\"";
             Output = Start("mono", args, env);
             Match m = Regex.Match(Log, @"Setup exit code: (-?\d+)\s*$");

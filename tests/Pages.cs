@@ -46,6 +46,9 @@ namespace SSRSeqDlgs.Tests
             seq = new SSRSeqDlgsSeq();
             SharedData sd = new SharedData();
             if (!seq.InitSharedData(sd)) throw new InvalidOperationException("InitSharedData refused");
+            // Each test is a setup run of its own: let the next one take the setup mutex, as the end
+            // of this setup's process would.
+            ((System.Threading.Mutex)sd.GetObject(@"Global\Alvovio.BackupExec.InstallRunning")).ReleaseMutex();
             return sd;
         }
 
