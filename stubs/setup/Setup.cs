@@ -48,7 +48,14 @@ namespace Alvovio.IFrameSDK
                 else
                 {
                     Application.EnableVisualStyles();
+                    Exception failure = null;
+                    Application.ThreadException += delegate (object s, System.Threading.ThreadExceptionEventArgs e)
+                    {
+                        failure = e.Exception;
+                        Application.Exit();
+                    };
                     Application.Run(new Wizard(sd, dialogs));
+                    if (failure != null) throw failure;
                 }
                 return ExitCode(sd);
             }
