@@ -256,7 +256,6 @@ namespace Alvovio.IFrameSDK.Iframe2
         }
 
         public void SetOverallStatusText(string text) { overallText = text; }
-        public string OverallStatusText { get { return overallText; } }
         public void ShowOverallStatusLabel(bool show) { showOverall = show; }
         public void ShowTotalProgBar(bool show) { showTotal = show; }
         public void ShowActionDescriptionLabel(bool show) { showActionDescription = show; }
