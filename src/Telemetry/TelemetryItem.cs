@@ -36,15 +36,30 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
     public class SharedStringTI : TelemetryItem
     {
         private string m_key;
-        public SharedStringTI(string name, string key) : base(name) { m_key = key; }
-        protected override string ReadValue(SharedData sd) { return sd.GetString(m_key); }
+
+        public SharedStringTI(string name, string key)
+            : base(name)
+        {
+            m_key = key;
+        }
+
+        protected override string ReadValue(SharedData sd)
+        {
+            return sd.GetString(m_key);
+        }
     }
 
     /// <summary>A bool in shared data, or a switch that is present, as 1 or 0.</summary>
     public class SharedFlagTI : TelemetryItem
     {
         private string m_key;
-        public SharedFlagTI(string name, string key) : base(name) { m_key = key; }
+
+        public SharedFlagTI(string name, string key)
+            : base(name)
+        {
+            m_key = key;
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             return Flag(m_key.EndsWith(":") ? sd.stringDictionary.ContainsKey(m_key) : sd.GetBool(m_key));
@@ -53,23 +68,40 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
 
     public class ProductIT : TelemetryItem
     {
-        public ProductIT(string name) : base(name) { }
-        protected override string ReadValue(SharedData sd) { return Resources.string_PRODUCT_NAME; }
+        public ProductIT(string name)
+            : base(name)
+        {
+        }
+
+        protected override string ReadValue(SharedData sd)
+        {
+            return Resources.string_PRODUCT_NAME;
+        }
     }
 
     public class SSRVersionTI : SharedStringTI
     {
-        public SSRVersionTI(string name) : base(name, SSRInstallDefines.CURRENT_PRODUCT_VESION) { }
+        public SSRVersionTI(string name)
+            : base(name, SSRInstallDefines.CURRENT_PRODUCT_VESION)
+        {
+        }
     }
 
     public class SSRLangIT : SharedStringTI
     {
-        public SSRLangIT(string name) : base(name, SSRInstallDefines.SWITCH_SSRLANG) { }
+        public SSRLangIT(string name)
+            : base(name, SSRInstallDefines.SWITCH_SSRLANG)
+        {
+        }
     }
 
     public class ModuleIT : TelemetryItem
     {
-        public ModuleIT(string name) : base(name) { }
+        public ModuleIT(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             return sd.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_UNINSTALL) ? "uninstall" : "install";
@@ -78,14 +110,25 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
 
     public class MessageTypeIT : TelemetryItem
     {
-        public MessageTypeIT(string name) : base(name) { }
-        protected override string ReadValue(SharedData sd) { return SSRInstallDefines.TELEMETRY_SSR_INST_MESSAGE_ID; }
+        public MessageTypeIT(string name)
+            : base(name)
+        {
+        }
+
+        protected override string ReadValue(SharedData sd)
+        {
+            return SSRInstallDefines.TELEMETRY_SSR_INST_MESSAGE_ID;
+        }
     }
 
     /// <summary>The build part of the product version, as 5000 in 11.0.5000.0.</summary>
     public class SSRBuildIT : TelemetryItem
     {
-        public SSRBuildIT(string name) : base(name) { }
+        public SSRBuildIT(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             string[] parts = sd.GetString(SSRInstallDefines.CURRENT_PRODUCT_VESION).Split('.');
@@ -96,7 +139,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
     /// <summary>The machine's id, made once and kept in the product's key.</summary>
     public class MachineGUIDTI : TelemetryItem
     {
-        public MachineGUIDTI(string name) : base(name) { }
+        public MachineGUIDTI(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             CRegOps regOps = new CRegOps();
@@ -112,18 +159,32 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
 
     public class OSVerTI : TelemetryItem
     {
-        public OSVerTI(string name) : base(name) { }
-        protected override string ReadValue(SharedData sd) { return Environment.OSVersion.VersionString; }
+        public OSVerTI(string name)
+            : base(name)
+        {
+        }
+
+        protected override string ReadValue(SharedData sd)
+        {
+            return Environment.OSVersion.VersionString;
+        }
     }
 
     public class InstallStatusTI : SharedFlagTI
     {
-        public InstallStatusTI(string name) : base(name, SSRInstallDefines.BOOL_SSR_INSTALL_SUCCESSFUL) { }
+        public InstallStatusTI(string name)
+            : base(name, SSRInstallDefines.BOOL_SSR_INSTALL_SUCCESSFUL)
+        {
+        }
     }
 
     public class IsUpgradeTI : TelemetryItem
     {
-        public IsUpgradeTI(string name) : base(name) { }
+        public IsUpgradeTI(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             int iMode = sd.GetInt(SSRInstallDefines.INT_MODE_INSTALL);
@@ -133,23 +194,36 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
 
     public class IsSSRManagedTI : SharedFlagTI
     {
-        public IsSSRManagedTI(string name) : base(name, SSRInstallDefines.SWITCH_SSRMS_MANAGED) { }
+        public IsSSRManagedTI(string name)
+            : base(name, SSRInstallDefines.SWITCH_SSRMS_MANAGED)
+        {
+        }
     }
 
     public class IsSilentTI : SharedFlagTI
     {
-        public IsSilentTI(string name) : base(name, "/S:") { }
+        public IsSilentTI(string name)
+            : base(name, "/S:")
+        {
+        }
     }
 
     public class TypicalInstallTI : SharedFlagTI
     {
-        public TypicalInstallTI(string name) : base(name, SSRInstallDefines.SSR_BOOL_INSTALL_TYPICAL) { }
+        public TypicalInstallTI(string name)
+            : base(name, SSRInstallDefines.SSR_BOOL_INSTALL_TYPICAL)
+        {
+        }
     }
 
     /// <summary>Whether /DEST: is the folder that InitSharedData gives by default.</summary>
     public class IsDefaultInstallPathTI : TelemetryItem
     {
-        public IsDefaultInstallPathTI(string name) : base(name) { }
+        public IsDefaultInstallPathTI(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             string strDefDirPF = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).TrimEnd('\\') + @"\" + SSRInstallDefines.INST_BER_DEFAULT_INSTALL_PATH;
@@ -160,7 +234,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
     /// <summary>The chosen features, in SetupShareData's order, from the SERIALINFO list.</summary>
     public abstract class FeatureListTI : TelemetryItem
     {
-        protected FeatureListTI(string name) : base(name) { }
+        protected FeatureListTI(string name)
+            : base(name)
+        {
+        }
 
         protected static List<FeatureItem> Features(SharedData sd)
         {
@@ -178,7 +255,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
     /// <summary>The switches of the chosen features, as SERVICE,CONSOLE.</summary>
     public class InstalledOptionsTI : FeatureListTI
     {
-        public InstalledOptionsTI(string name) : base(name) { }
+        public InstalledOptionsTI(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             List<string> options = new List<string>();
@@ -196,7 +277,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
     /// <summary>One digit a feature, 1 when chosen, as 1100001.</summary>
     public class ProdInstallCode : FeatureListTI
     {
-        public ProdInstallCode(string name) : base(name) { }
+        public ProdInstallCode(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             string strCode = "";
@@ -210,44 +295,73 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
 
     public class InstallErrorCodeTI : SharedStringTI
     {
-        public InstallErrorCodeTI(string name) : base(name, SSRInstallDefines.BE_INT_INSTALL_RETVAL) { }
+        public InstallErrorCodeTI(string name)
+            : base(name, SSRInstallDefines.BE_INT_INSTALL_RETVAL)
+        {
+        }
     }
 
     public class InstallErrorStringTI : SharedStringTI
     {
-        public InstallErrorStringTI(string name) : base(name, "SHARED_STRING_FAILED_INSTALLER_ID") { }
+        public InstallErrorStringTI(string name)
+            : base(name, "SHARED_STRING_FAILED_INSTALLER_ID")
+        {
+        }
     }
 
     public class IsPlateform64BitIT : TelemetryItem
     {
-        public IsPlateform64BitIT(string name) : base(name) { }
-        protected override string ReadValue(SharedData sd) { return Flag(Environment.Is64BitOperatingSystem); }
+        public IsPlateform64BitIT(string name)
+            : base(name)
+        {
+        }
+
+        protected override string ReadValue(SharedData sd)
+        {
+            return Flag(Environment.Is64BitOperatingSystem);
+        }
     }
 
     public class NPSSymIT : SharedStringTI
     {
-        public NPSSymIT(string name) : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SELECTIONLINE1) { }
+        public NPSSymIT(string name)
+            : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SELECTIONLINE1)
+        {
+        }
     }
 
     public class NPSBEIT : SharedStringTI
     {
-        public NPSBEIT(string name) : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SELECTIONLINE2) { }
+        public NPSBEIT(string name)
+            : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SELECTIONLINE2)
+        {
+        }
     }
 
     public class NPSInstallIT : SharedStringTI
     {
-        public NPSInstallIT(string name) : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SELECTIONLINE3) { }
+        public NPSInstallIT(string name)
+            : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SELECTIONLINE3)
+        {
+        }
     }
 
     public class NPSCommentsIT : SharedStringTI
     {
-        public NPSCommentsIT(string name) : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SUGGESTIONTEXT) { }
+        public NPSCommentsIT(string name)
+            : base(name, SSRInstallDefines.SSR_STRING_SURVEY_SUGGESTIONTEXT)
+        {
+        }
     }
 
     /// <summary>1 on UEFI firmware: PEFirmwareType 2 under SYSTEM\CurrentControlSet\Control.</summary>
     public class MachineUEFI : TelemetryItem
     {
-        public MachineUEFI(string name) : base(name) { }
+        public MachineUEFI(string name)
+            : base(name)
+        {
+        }
+
         protected override string ReadValue(SharedData sd)
         {
             int iFirmware = 0;
@@ -258,6 +372,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
 
     public class PreviousVersion : SharedStringTI
     {
-        public PreviousVersion(string name) : base(name, SSRInstallDefines.SSR_PREVIOUS_INSTALLED_PRODUCTVERSION) { }
+        public PreviousVersion(string name)
+            : base(name, SSRInstallDefines.SSR_PREVIOUS_INSTALLED_PRODUCTVERSION)
+        {
+        }
     }
 }

@@ -226,12 +226,12 @@ unsigned MsiGetPatchInfo(const char *patch, const char *attribute, char *buf, un
 }
 
 /* ---- installing ---- */
-static char *query_all(LibmsiDatabase *db, const char *sql, const char *sep)
+static char *query_all(LibmsiDatabase *db, const char *sql, LibmsiRecord *params, const char *sep)
 {
     GString *out = g_string_new("");
     LibmsiQuery *q = libmsi_query_new(db, sql, NULL);
     LibmsiRecord *r;
-    if (q && libmsi_query_execute(q, NULL, NULL)) {
+    if (q && libmsi_query_execute(q, params, NULL)) {
         while ((r = libmsi_query_fetch(q, NULL))) {
             char *v = libmsi_record_get_string(r, 1);
             g_string_append_printf(out, "%s%s", out->len ? sep : "", v ? v : "");
@@ -245,9 +245,10 @@ static char *query_all(LibmsiDatabase *db, const char *sql, const char *sep)
 
 static char *property(LibmsiDatabase *db, const char *name)
 {
-    char *sql = g_strdup_printf("SELECT `Value` FROM `Property` WHERE `Property` = '%s'", name);
-    char *value = query_all(db, sql, "");
-    g_free(sql);
+    LibmsiRecord *params = libmsi_record_new(1);
+    libmsi_record_set_string(params, 1, name);
+    char *value = query_all(db, "SELECT `Value` FROM `Property` WHERE `Property` = ?", params, "");
+    g_object_unref(params);
     return value;
 }
 
@@ -280,7 +281,7 @@ unsigned MsiInstallProduct(const char *package, const char *cmdline)
     char *path = unix_path(package);
     LibmsiDatabase *db = libmsi_database_new(path, LIBMSI_DB_FLAGS_READONLY, NULL, NULL);
     if (!db) { g_free(path); return ERROR_INSTALL_PACKAGE_OPEN_FAILED; }
-    char *code = property(db, "ProductCode"), *features = query_all(db, "SELECT `Feature` FROM `Feature`", ",");
+    char *code = property(db, "ProductCode"), *features = query_all(db, "SELECT `Feature` FROM `Feature`", NULL, ",");
     char *dir = argument(cmdline, "INSTALLDIR"), *add = argument(cmdline, "ADDLOCAL"), *remove = argument(cmdline, "REMOVE");
     GPtrArray *rows = load();
     char **p = find(rows, "product", code);
