@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
 
@@ -9,10 +10,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
     /// The summary shown before anything changes: what is about to happen, the folder and the
     /// chosen features. It is never skipped.
     /// </summary>
-    public class DlgBEInstallReady : BaseDialog
+    public partial class DlgBEInstallReady : BaseDialog
     {
-        private System.Windows.Forms.Label labelSummary;
-
         public DlgBEInstallReady()
         {
             InitializeComponent();
@@ -23,18 +22,19 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             StringBuilder summary = new StringBuilder();
             bool bUninstall = m_sharedData.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_UNINSTALL);
-            string strAction = "Install";
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(DlgBEInstallReady));
+            string strAction = resources.GetString("actionInstall");
             if (bUninstall)
             {
-                strAction = "Remove";
+                strAction = resources.GetString("actionRemove");
             }
             else if (m_sharedData.GetBool(SSRInstallDefines.SSR_BOOL_INSTALL_REPAIR_MODE))
             {
-                strAction = "Repair";
+                strAction = resources.GetString("actionRepair");
             }
             else if (m_sharedData.GetBool(SSRInstallDefines.SSR_BOOL_INSTALL_ADDOPTIONS_MODE))
             {
-                strAction = "Change features";
+                strAction = resources.GetString("actionChangeFeatures");
             }
             summary.AppendLine(strAction + ": " + Resources.string_PRODUCT_NAME);
 
@@ -63,27 +63,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         public override bool Pass()
         {
             return false;
-        }
-
-        private void InitializeComponent()
-        {
-            this.labelSummary = new System.Windows.Forms.Label();
-            this.SuspendLayout();
-            // 
-            // labelSummary
-            // 
-            this.labelSummary.Location = new System.Drawing.Point(10, 10);
-            this.labelSummary.Name = "labelSummary";
-            this.labelSummary.Size = new System.Drawing.Size(475, 310);
-            // 
-            // DlgBEInstallReady
-            // 
-            this.AlreadyShown = true;
-            this.Controls.Add(this.labelSummary);
-            this.Name = "DlgBEInstallReady";
-            this.Size = new System.Drawing.Size(495, 330);
-            this.ResumeLayout(false);
-            this.PerformLayout();
         }
     }
 }

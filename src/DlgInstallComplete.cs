@@ -1,21 +1,17 @@
 using System.Windows.Forms;
 
+using Alvovio.IFrameSDK.CommonOps;
 using Alvovio.IFrameSDK.Iframe2;
+using Microsoft.Win32;
 
 namespace Alvovio.BackupExec.SSRSeqDlgs
 {
     /// <summary>
-    /// Shows the result of the install or removal and takes the choices that DlgSSRSurvery reads:
-    /// view the readme, restart now and take the survey.
+    /// Shows the result of the install or removal. After an install or a major upgrade it takes the
+    /// choices that DlgSSRSurvery acts on: view the readme, restart now and take the survey.
     /// </summary>
-    public class DlgInstallComplete : BaseDialog
+    public partial class DlgInstallComplete : BaseDialog
     {
-        private System.Windows.Forms.PictureBox pictureBoxResult;
-        private System.Windows.Forms.Label labelResult;
-        private System.Windows.Forms.CheckBox checkBoxReadme;
-        private System.Windows.Forms.CheckBox checkBoxReboot;
-        private System.Windows.Forms.CheckBox checkBoxSurvey;
-
         public DlgInstallComplete()
         {
             InitializeComponent();
@@ -48,9 +44,15 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             }
             Logger.Log_Write("Install result: " + labelResult.Text);
 
-            checkBoxReadme.Visible = bSuccess && !bUninstall;
-            checkBoxSurvey.Visible = bSuccess && !bUninstall;
-            checkBoxReboot.Visible = m_sharedData.GetBool(SSRInstallDefines.BOOL_BER_INSTALL_REBOOT);
+            // Maintenance and minor upgrades hold no survey page, so the choices follow an install or
+            // a major upgrade alone. The survey also needs the telemetry that DlgSSRSurvery.Pass reads.
+            int iMode = m_sharedData.GetInt(SSRInstallDefines.INT_MODE_INSTALL);
+            bool bChoices = bSuccess && !bUninstall && iMode != SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE && iMode != SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE;
+            string strTelemetry = "";
+            new CRegOps().ReadRegValue(ref strTelemetry, SSRInstallDefines.SSR_TELEMETRY_VALUE, SSRInstallDefines.SSR_KEY, RegistryHive.LocalMachine);
+            checkBoxReadme.Visible = bChoices;
+            checkBoxSurvey.Visible = bChoices && strTelemetry == "TRUE";
+            checkBoxReboot.Visible = bChoices && m_sharedData.GetBool(SSRInstallDefines.BOOL_BER_INSTALL_REBOOT);
             if (Silent)
             {
                 checkBoxReboot.Checked = m_sharedData.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_REBOOT);
@@ -74,67 +76,27 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             return base.SaveParamsToSharedData();
         }
 
+        /// <summary>
+        /// DlgSSRSurvery opens the readme and restarts after the survey; when it will not follow,
+        /// this page does both.
+        /// </summary>
+        public override int OnNext()
+        {
+            using (DlgSSRSurvery survey = new DlgSSRSurvery())
+            {
+                survey.m_sharedData = m_sharedData;
+                if (survey.Pass())
+                {
+                    survey.RunReadMe();
+                    survey.RebootSystem();
+                }
+            }
+            return 0;
+        }
+
         public override bool Pass()
         {
             return false;
-        }
-
-        private void InitializeComponent()
-        {
-            this.pictureBoxResult = new System.Windows.Forms.PictureBox();
-            this.labelResult = new System.Windows.Forms.Label();
-            this.checkBoxReadme = new System.Windows.Forms.CheckBox();
-            this.checkBoxReboot = new System.Windows.Forms.CheckBox();
-            this.checkBoxSurvey = new System.Windows.Forms.CheckBox();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxResult)).BeginInit();
-            this.SuspendLayout();
-            // 
-            // pictureBoxResult
-            // 
-            this.pictureBoxResult.Location = new System.Drawing.Point(10, 10);
-            this.pictureBoxResult.Name = "pictureBoxResult";
-            this.pictureBoxResult.Size = new System.Drawing.Size(48, 48);
-            this.pictureBoxResult.TabStop = false;
-            // 
-            // labelResult
-            // 
-            this.labelResult.Location = new System.Drawing.Point(70, 10);
-            this.labelResult.Name = "labelResult";
-            this.labelResult.Size = new System.Drawing.Size(415, 150);
-            // 
-            // checkBoxReadme
-            // 
-            this.checkBoxReadme.Location = new System.Drawing.Point(70, 180);
-            this.checkBoxReadme.Name = "checkBoxReadme";
-            this.checkBoxReadme.Size = new System.Drawing.Size(415, 24);
-            this.checkBoxReadme.Text = "View the readme";
-            // 
-            // checkBoxReboot
-            // 
-            this.checkBoxReboot.Location = new System.Drawing.Point(70, 210);
-            this.checkBoxReboot.Name = "checkBoxReboot";
-            this.checkBoxReboot.Size = new System.Drawing.Size(415, 24);
-            this.checkBoxReboot.Text = "Restart now";
-            // 
-            // checkBoxSurvey
-            // 
-            this.checkBoxSurvey.Location = new System.Drawing.Point(70, 240);
-            this.checkBoxSurvey.Name = "checkBoxSurvey";
-            this.checkBoxSurvey.Size = new System.Drawing.Size(415, 24);
-            this.checkBoxSurvey.Text = Resources.string_INSTALLSURVEY_CLICKHERE;
-            // 
-            // DlgInstallComplete
-            // 
-            this.AlreadyShown = true;
-            this.Controls.Add(this.pictureBoxResult);
-            this.Controls.Add(this.labelResult);
-            this.Controls.Add(this.checkBoxReadme);
-            this.Controls.Add(this.checkBoxReboot);
-            this.Controls.Add(this.checkBoxSurvey);
-            this.Name = "DlgInstallComplete";
-            this.Size = new System.Drawing.Size(495, 330);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxResult)).EndInit();
-            this.ResumeLayout(false);
         }
     }
 }

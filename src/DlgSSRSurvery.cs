@@ -51,7 +51,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// <summary>
         /// Show Readme if required
         /// </summary>
-        private void RunReadMe()
+        internal void RunReadMe()
         {
             // In silent installs the readme is never opened or scheduled.
             if (m_sharedData.GetBool("SSR_SHOW_README") && !Silent)
@@ -89,7 +89,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             }
         }
 
-        private void RebootSystem()
+        internal void RebootSystem()
         {
             if (m_sharedData.GetBool("SSR_REBOOT_CHECKED"))
             {

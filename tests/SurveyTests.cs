@@ -65,12 +65,18 @@ namespace SSRSeqDlgs.Tests
             Assert.True(sd.GetBool("SSR_SHOW_README"));
             Assert.False(sd.GetBool("SSR_REBOOT_CHECKED"));
 
+            // Without the survey, this page's Finish schedules the readme for after the restart and restarts.
             w.Back();
             Pages.Control<CheckBox>(done, "checkBoxSurvey").Checked = false;
+            Pages.Control<CheckBox>(done, "checkBoxReboot").Checked = true;
+            sd.SetString("/DEST:", @"C:\SSR\");
+            RegistryKey runOnce = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce");
+            runOnce.DeleteValue("BEViewReadme", false);
             w.Next();
             Assert.False(sd.stringDictionary.ContainsKey("SURVEYFINISH_CHECKED"));
             Assert.True(w.Finished);
-            w.Close();
+            Assert.Equal("\"C:\\SSR\\Shared\\Readme.htm\"", Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce").GetValue("BEViewReadme"));
+            Assert.Contains("Restart requested", System.IO.File.ReadAllText(Logger.LogFilePath));
         }
 
         [Fact]
