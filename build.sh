@@ -1,15 +1,15 @@
 #!/bin/bash
-# Builds the plug-in, the setup host and the stand-ins, and lays out the kit in out/kit:
-#   out/kit/SSRx64/Bin/        setup.exe, SSRSeqDlgs.dll, the msi.dll stand-in, Media/<package>
-#   out/kit/SSRx64/Install/Media/<package>   (where maintenance looks for the media)
-#   out/kit/DotNetFx/dotNetFx40_Full_x86_x64.exe   (the .NET 4 installer stand-in)
+# Builds the plug-in, the setup host and the stand-ins, and lays out the kit in out/media/SSR:
+#   out/media/SSR/SSRx64/Bin/        setup.exe, SSRSeqDlgs.dll, the msi.dll stand-in, Media/<package>
+#   out/media/SSR/SSRx64/Install/Media/<package>   (where maintenance looks for the media)
+#   out/media/SSR/DotNetFx/dotNetFx40_Full_x86_x64.exe   (the .NET 4 installer stand-in)
 # With "test", it then runs the tests under Xvfb.
 set -euo pipefail
 cd "$(dirname "$0")"
 version=$(sed -n 's:.*<FileVersion>\(.*\)</FileVersion>.*:\1:p' src/SSRSeqDlgs.csproj)
-kit=out/kit
+kit=out/media/SSR
 bin=$kit/SSRx64/Bin
-rm -rf $kit && mkdir -p $bin/Media $kit/SSRx64/Install/Media $kit/DotNetFx
+rm -rf out/media && mkdir -p $bin/Media $kit/SSRx64/Install/Media $kit/DotNetFx
 dotnet build src/SSRSeqDlgs.csproj -c Release -o $bin -nologo -v q
 gcc -shared -fPIC -Wall -o $bin/libmsistandin.so stubs/msi/msi.c $(pkg-config --cflags --libs libmsi-1.0)
 wixl -D Version=$version -o "$bin/Media/Alvovio System Recovery.msi" stubs/media/product.wxs

@@ -8,7 +8,7 @@
 #   legacy     a product under an older upgrade code is installed (refused)
 set -euo pipefail
 dir=$(mkdir -p "$1" && cd "$1" && pwd); state=${2:-installed}
-kit=$(cd "$(dirname "$0")/.." && pwd)/out/kit
+kit=$(cd "$(dirname "$0")/.." && pwd)/out/media/SSR
 version=$(sed -n 's:.*<FileVersion>\(.*\)</FileVersion>.*:\1:p' "$(dirname "$0")/../src/SSRSeqDlgs.csproj")
 product='{5F5EF5EB-47BF-4717-A244-83EF3E63B335}'
 cache="/usr/share/Alvovio/Alvovio System Recovery"

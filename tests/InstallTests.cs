@@ -1,6 +1,8 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Alvovio.BackupExec.SSRSeqDlgs;
+using Alvovio.BackupExec.SSRSeqDlgs.HelperDlg;
 using Alvovio.IFrameSDK;
 using Alvovio.IFrameSDK.Iframe2;
 using Microsoft.Win32;
@@ -41,6 +43,14 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
+        public void Job10_MaintenanceRecordsTheTelemetryChoice()
+        {
+            Machine m = new Machine("installed");
+            Assert.Equal(0, m.Run("/S:", "/DISABLETELEMETRY:"));
+            Assert.Equal("FALSE", m.GetValue(@"SOFTWARE\Alvovio\Alvovio System Recovery", "TelemetryStatus"));
+        }
+
+        [Fact]
         public void Job10_MinorUpgradeInstallsMissingDotNetFirst()
         {
             Machine m = new Machine("older");
@@ -62,13 +72,26 @@ namespace SSRSeqDlgs.Tests
             Assert.Contains("11.0.5000.0", m.Products);
         }
 
-        private static SharedData RepairInTheWizard()
+        /// <summary>A repair through the wizard; a media prompt is answered with the root given.</summary>
+        private static SharedData RepairInTheWizard(string promptAnswer = null)
         {
             SSRSeqDlgsSeq seq;
             SharedData sd = Pages.Maintenance(out seq);
             Wizard w = Pages.Show(sd, seq.GetDialogs());
             Pages.Click(Pages.Control<RadioButton>(w.CurrentPage, "repairRadioButton"));
             w.Next();
+            Timer answer = new Timer { Interval = 200 };
+            answer.Tick += delegate
+            {
+                LocateMediaDlg prompt = Application.OpenForms.OfType<LocateMediaDlg>().FirstOrDefault();
+                if (prompt != null)
+                {
+                    answer.Stop();
+                    prompt.MediaPath = promptAnswer;
+                    Pages.Control<Button>(prompt, "buttonOK").PerformClick();
+                }
+            };
+            answer.Enabled = promptAnswer != null;
             w.Next();
             for (int i = 0; i < 300 && !(w.CurrentPage is DlgInstallComplete); i++)
             {
@@ -76,6 +99,7 @@ namespace SSRSeqDlgs.Tests
                 System.Threading.Thread.Sleep(100);
             }
             Assert.IsType<DlgInstallComplete>(w.CurrentPage);
+            Assert.False(Pages.Control<CheckBox>(w.CurrentPage, "checkBoxReadme").Visible);
             w.Close();
             Assert.Equal(0, sd.GetInt("BE_INT_INSTALL_RETVAL", -1));
             Assert.Contains(" REINSTALL=ALL ", File.ReadAllText(Path.Combine(Pages.Machine.Temp, "SSRSetup.log")));
@@ -85,7 +109,7 @@ namespace SSRSeqDlgs.Tests
         [Fact]
         public void Job10_RepairFindsMediaFromLastSourceThenMediaKey()
         {
-            Assert.Equal(Machine.Root + "/out/kit", RepairInTheWizard().GetString("CURR_MEDIA_PATH"));
+            Assert.Equal(Machine.Root + "/out/media/SSR", RepairInTheWizard().GetString("CURR_MEDIA_PATH"));
             RegistryKey sources = Registry.LocalMachine.CreateSubKey(SourceList);
             object lastUsed = sources.GetValue("LastUsedSource");
 
@@ -100,6 +124,10 @@ namespace SSRSeqDlgs.Tests
                 Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Alvovio\Alvovio System Recovery").GetValue("MediaKey"));
                 Assert.Equal(media + @"\SSRx64\Install\Media", Registry.LocalMachine.OpenSubKey(SourceList + @"\Net").GetValue("1"));
                 Assert.Equal(@"n;1;" + media + @"\SSRx64\Install\Media", Registry.LocalMachine.OpenSubKey(SourceList).GetValue("LastUsedSource"));
+
+                // Neither is there: the prompt takes the root that holds the kit.
+                sources.SetValue("LastUsedSource", "n;1;/nowhere");
+                Assert.Equal(Machine.Root + @"/out/media\SSR", RepairInTheWizard(Machine.Root + "/out/media").GetString("CURR_MEDIA_PATH"));
             }
             finally
             {

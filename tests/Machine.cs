@@ -12,7 +12,7 @@ namespace SSRSeqDlgs.Tests
     public class Machine
     {
         public static readonly string Root = FindRoot();
-        public static readonly string Bin = Path.Combine(Root, "out/kit/SSRx64/Bin");
+        public static readonly string Bin = Path.Combine(Root, "out/media/SSR/SSRx64/Bin");
         public readonly string Dir;
         private readonly Dictionary<string, string> env = new Dictionary<string, string>();
 
@@ -42,7 +42,7 @@ namespace SSRSeqDlgs.Tests
         public const string ProductCode = "{5F5EF5EB-47BF-4717-A244-83EF3E63B335}";
         public const string UpgradeCode = "{D0BCC62F-0440-40DC-8189-62C9A2766D0D}";
         public const string AllFeatures = "Agent,Console,GRO,Push,Browser,Gear,LiveUpdate";
-        public static readonly string Package = Path.Combine(Root, "out/kit/SSRx64/Install/Media/Alvovio System Recovery.msi");
+        public static readonly string Package = Path.Combine(Root, "out/media/SSR/SSRx64/Install/Media/Alvovio System Recovery.msi");
         /// <summary>The product's cached-media folder (GetMaintenancePath).</summary>
         public const string Cache = "/usr/share/Alvovio/Alvovio System Recovery/" + ProductCode;
         public string SetupExe = Path.Combine(Bin, "setup.exe");

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Alvovio.IFrameSDK.Iframe2;
 using Alvovio.IFrameSDK.CommonOps;
 using Alvovio.IFrameSDK.MSIDLL;
+using Microsoft.Win32;
 
 namespace Alvovio.BackupExec.SSRSeqDlgs.Installers
 {
@@ -89,6 +90,12 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Installers
             Logger.Log_Write("Windows Installer returned " + m_nMsiReturnCode);
 
             SetErrorCode(m_nMsiReturnCode);
+            if (!IsUninstall && (m_nMsiReturnCode == 0 || m_nMsiReturnCode == 3010))
+            {
+                // The telemetry choice of the licence or maintenance page, which DlgSSRSurvery.Pass reads.
+                new CRegOps().WriteRegValue(m_SharedData.GetBool(SSRInstallDefines.SWITCH_TELEMETRY_SELECTED) ? "TRUE" : "FALSE",
+                    SSRInstallDefines.SSR_TELEMETRY_VALUE, SSRInstallDefines.SSR_KEY, RegistryHive.LocalMachine);
+            }
             m_bInstallDone = true;
         }
 
