@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Text;
-using System.Windows.Forms;
 
 using Alvovio.IFrameSDK.Iframe2;
 

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 
 using Alvovio.IFrameSDK.CommonOps;
 using Alvovio.IFrameSDK.Iframe2;
