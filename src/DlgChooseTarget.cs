@@ -232,7 +232,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                         // indicate invalid drive if we don't have
                         // enough freespace for client install
                         // otherwise, everything is fine!
-                        if (mySysDrvFreeSpace < m_RequiredInstallSpace)
+                        if (mySysDrvFreeSpace < reqSpaceKB)
                         {
                             lviTemp.UseItemStyleForSubItems = true;
                             lviTemp.ForeColor = Color.Red;
@@ -288,6 +288,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     m_sharedData.SetString("/DEST:", fb.SelectedPath);
                     BuildLocalDriveList();
                 }
+                fb.Dispose();
             }
             catch (Exception)
             {

@@ -266,6 +266,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 				{
 					this.statusTimer.Enabled = false;
 					uint retVal = inst.RetVal;
+                    // As in silent mode, a zero result with a reboot pending is reported as 3010.
+                    if (retVal == 0 && inst.RebootRequired)
+                    {
+                        retVal = 3010;
+                    }
                     if (retVal == 0 || retVal == 3010)
                     {
                         m_sharedData.SetBool("BOOL_SSR_INSTALL_SUCCESSFUL", true);

@@ -13,8 +13,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         }
 
         /// <summary>
-        /// The page is skipped on a command-line uninstall or a major upgrade. It is shown only for
-        /// an interactive removal.
+        /// Returning false shows the page. It is shown for a removal, which the maintenance page
+        /// or the command line asks for with /UNINSTALL:, and skipped otherwise.
         /// </summary>
         public override bool Pass()
         {
@@ -31,11 +31,15 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         public override int SaveParamsToSharedData()
         {
-            // Only the remove-data choice writes a value, "0". Keeping data leaves any existing
-            // /SAVEDATA: value untouched.
+            // The remove-data choice writes "0" and the keep-data choice "1". A silent run keeps
+            // the /SAVEDATA: value of the command line unless the remove-all switch chose here.
             if (this.removeBEandData.Checked)
             {
                 m_sharedData.SetString(SSRInstallDefines.SWITCH_SAVEDATA, "0");
+            }
+            else if (!this.Silent)
+            {
+                m_sharedData.SetString(SSRInstallDefines.SWITCH_SAVEDATA, "1");
             }
             return base.SaveParamsToSharedData();
         }

@@ -312,19 +312,19 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             if ((cbSelectdItem.Name == this.cbAlvovioRecommend.Name) 
                 || (cbSelectdItem.Name == this.cbBERecommend.Name))
             {
-                // These literals are compared exactly and case-sensitively against the box text.
-                if ((cbSelectdItem.Text.CompareTo("Not applicable") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("10 - Extremely Likely") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("9") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("8") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("7") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("6") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("5 - Neither Likely nor Unlikely") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("4") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("3") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("2") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("1") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("0 - Not at all Likely") == 0) ||
+                // The box text is compared exactly with the entries that SurveyScaleList adds.
+                if ((cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_NOTAPPLICABLE) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_10EXTREMELYLIKELY) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_9) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_8) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_7) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_6) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_5NEILIKENORUNLIKE) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_4) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_3) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_2) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_1) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_0NOTATALLLIKELY) == 0) ||
                     (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_CLICKHERE) == 0))
                 {
                     return true;
@@ -332,17 +332,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             }
             else if (cbSelectdItem.Name == this.cbBEInstallExperience.Name)
             {
-                if ((cbSelectdItem.Text.CompareTo("10 - Extremely Satisfied") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("9") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("8") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("7") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("6") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("5 - Neither Satisfied nor Dissatisfied") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("4") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("3") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("2") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("1") == 0) ||
-                    (cbSelectdItem.Text.CompareTo("0 - Not at all Satisfied") == 0) ||
+                if ((cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_10EXTREMELYSATISFIED) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_9) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_8) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_7) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_6) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_5NEISATISNORDISSSATIS) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_4) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_3) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_2) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_1) == 0) ||
+                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_0NOTATALLSATISFIED) == 0) ||
                     (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_CLICKHERE) == 0))
                 {
                     return true;

@@ -156,9 +156,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         private void InitTelemetryItems()
         {
-            // With /DISABLETELEMETRY: present, a previously stored true is overridden by clearing
-            // the box.
-            bool TelemetrySwitch = m_sharedData.GetBool("/TELEMETRY_SELECTED:");
+            // With /DISABLETELEMETRY: present, a stored true, or no stored value, which the box's
+            // default tick stands for, is overridden by clearing the box.
+            bool TelemetrySwitch = m_sharedData.GetBool("/TELEMETRY_SELECTED:", true);
             if (m_sharedData.stringDictionary.ContainsKey("/DISABLETELEMETRY:"))
             {
                 if (TelemetrySwitch)

@@ -136,6 +136,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
                 // execute the view to find the guids of related product and iterate
                 MsiDllWrapper.MsiViewExecute(view, record);
+                MsiDllWrapper.MsiCloseHandle(record);
 
                 MsiDllWrapper.MsiViewFetch(view, ref record);
 
@@ -932,9 +933,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             uint Version = 0;
             uint index = 0;
             StringBuilder ProductCode = new StringBuilder(200);
-            StringBuilder InstalledProductName = new StringBuilder(200);
-            StringBuilder InstalledVersionString = new StringBuilder(200);
-            StringBuilder InstalledVersionMajor = new StringBuilder(200);
+            StringBuilder InstalledProductName = new StringBuilder(1024);
+            StringBuilder InstalledVersionString = new StringBuilder(1024);
+            StringBuilder InstalledVersionMajor = new StringBuilder(1024);
             uint cchInstalledProductName = 1024;
             uint cchInstalledVersionMajor = 1024;
             uint cchInstalledVersionString = 1024;
@@ -950,6 +951,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 {
                     try
                     {
+                        // Each read leaves its size at the value's length, so every product starts
+                        // again from the buffers' 1024 characters.
+                        cchInstalledProductName = 1024;
+                        cchInstalledVersionMajor = 1024;
+                        cchInstalledVersionString = 1024;
                         Major = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
                         ProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
                         Version = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
@@ -1046,6 +1052,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     {
                         try
                         {
+                            cchInstalledProductName = 1024;
+                            cchInstalledVersionMajor = 1024;
+                            cchInstalledVersionString = 1024;
                             Major = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
                             ProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
                             Version = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
@@ -1119,10 +1128,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             {
                 WindowsIdentity identity = WindowsIdentity.GetCurrent();
                 WindowsPrincipal principal = new WindowsPrincipal(identity);
-                bResult = principal.IsInRole(WindowsBuiltInRole.Administrator);
-                // Checking for normal and UAC based admin users.
-                if (bResult == false)
+                // Checking for normal and UAC based admin users. An unsupported Windows stays refused.
+                if (principal.IsInRole(WindowsBuiltInRole.Administrator) == false)
                 {
+                    bResult = false;
                     strMsg = "You must have Administrator rights in order to install this program.";
                 }
             }
@@ -1340,6 +1349,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     record = MsiDllWrapper.MsiCreateRecord(1);
                     MsiDllWrapper.MsiDatabaseOpenView(database, sql_query, ref view);
                     MsiDllWrapper.MsiViewExecute(view, record);
+                    MsiDllWrapper.MsiCloseHandle(record);
                     MsiDllWrapper.MsiViewFetch(view, ref record);
                     MsiRecordGetString(record, 2, value, ref valueSize);
                     MsiDllWrapper.MsiCloseHandle(database);

@@ -192,13 +192,13 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             UInt32 retStatusCachePath = 2;
             UInt32 productIndex = 0;
             StringBuilder szInstalledProductCode = new StringBuilder(200);
-            StringBuilder szInstalledProductName = new StringBuilder(200);
-            StringBuilder szInstalledInstallationPath = new StringBuilder(200); ;
-            StringBuilder szInstalledVersionString = new StringBuilder(200); ;
-            StringBuilder szInstalledCacheInstallerPath = new StringBuilder(200); ;
-            // Each size is passed by ref and updated by each call, so a later product in the loop
-            // starts with the size left by the earlier one. The version call reuses
-            // sizeProductCode as its size.
+            StringBuilder szInstalledProductName = new StringBuilder(1024);
+            StringBuilder szInstalledInstallationPath = new StringBuilder(1024); ;
+            StringBuilder szInstalledVersionString = new StringBuilder(1024); ;
+            StringBuilder szInstalledCacheInstallerPath = new StringBuilder(1024); ;
+            // Each size is passed by ref and updated by each call, so it is set back to the
+            // buffer's 1024 characters for every product. The version call uses sizeProductCode
+            // as its size.
             UInt32 sizeProductCode = 1024;
             UInt32 sizeProductName = 1024;
             UInt32 sizeInstallPath = 1024;
@@ -210,6 +210,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 {
                     try
                     {
+                        sizeProductCode = 1024;
+                        sizeProductName = 1024;
+                        sizeInstallPath = 1024;
+                        sizeCachePath = 1024;
                         retStatusVer = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_VERSIONSTRING, szInstalledVersionString, ref sizeProductCode);
                         retStatusName = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_INSTALLEDPRODUCTNAME, szInstalledProductName, ref sizeProductName);
                         retStatusInstallPath = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_INSTALLLOCATION, szInstalledInstallationPath, ref sizeInstallPath);

@@ -327,6 +327,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     keyBaseKe = keyBaseKe.OpenSubKey(regKeyPath, true);
                 }
                 keyBaseKe.SetValue(MSI_SOURCELIST_LASTUSED_VALUE, strSourceVal, RegistryValueKind.ExpandString);
+                keyBaseKe.Close();
             }
             catch (Exception ex)
             {

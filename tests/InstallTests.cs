@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -73,7 +74,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         /// <summary>A repair through the wizard; a media prompt is answered with the root given.</summary>
-        private static SharedData RepairInTheWizard(string promptAnswer = null)
+        private static SharedData RepairInTheWizard(string promptAnswer = null, int retval = 0)
         {
             SSRSeqDlgsSeq seq;
             SharedData sd = Pages.Maintenance(out seq);
@@ -101,7 +102,7 @@ namespace SSRSeqDlgs.Tests
             Assert.IsType<DlgInstallComplete>(w.CurrentPage);
             Assert.False(Pages.Control<CheckBox>(w.CurrentPage, "checkBoxReadme").Visible);
             w.Close();
-            Assert.Equal(0, sd.GetInt("BE_INT_INSTALL_RETVAL", -1));
+            Assert.Equal(retval, sd.GetInt("BE_INT_INSTALL_RETVAL", -1));
             Assert.Contains(" REINSTALL=ALL ", File.ReadAllText(Path.Combine(Pages.Machine.Temp, "SSRSetup.log")));
             return sd;
         }
@@ -116,17 +117,22 @@ namespace SSRSeqDlgs.Tests
             string media = Path.Combine(Pages.Machine.Dir, "media");
             Directory.CreateDirectory(media + "/SSRx64/Install/Media");
             File.Copy(Machine.Package, media + "/SSRx64/Install/Media/Alvovio System Recovery.msi", true);
+            // This package schedules a restart, so Windows Installer succeeds with 3010.
+            Process.Start("msibuild", "\"" + media + "/SSRx64/Install/Media/Alvovio System Recovery.msi\" -q \"INSERT INTO InstallExecuteSequence (Action, Sequence) VALUES ('ScheduleReboot', 6700)\"").WaitForExit();
             sources.SetValue("LastUsedSource", "");
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Alvovio\Alvovio System Recovery").SetValue("MediaKey", media);
             try
             {
-                Assert.Equal(media, RepairInTheWizard().GetString("CURR_MEDIA_PATH"));
+                SharedData sd = RepairInTheWizard(retval: 3010);
+                Assert.Equal(media, sd.GetString("CURR_MEDIA_PATH"));
+                Assert.True(sd.GetBool("BOOL_BER_INSTALL_REBOOT"));
                 Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Alvovio\Alvovio System Recovery").GetValue("MediaKey"));
                 Assert.Equal(media + @"\SSRx64\Install\Media", Registry.LocalMachine.OpenSubKey(SourceList + @"\Net").GetValue("1"));
                 Assert.Equal(@"n;1;" + media + @"\SSRx64\Install\Media", Registry.LocalMachine.OpenSubKey(SourceList).GetValue("LastUsedSource"));
 
                 // Neither is there: the prompt takes the root that holds the kit.
-                sources.SetValue("LastUsedSource", "n;1;/nowhere");
+                // Setup closed its SourceList key, which Mono's registry shares with this one: open it again.
+                Registry.LocalMachine.CreateSubKey(SourceList).SetValue("LastUsedSource", "n;1;/nowhere");
                 Assert.Equal(Machine.Root + @"/out/media\SSR", RepairInTheWizard(Machine.Root + "/out/media").GetString("CURR_MEDIA_PATH"));
             }
             finally

@@ -92,6 +92,12 @@ namespace SSRSeqDlgs.Tests
             w.Next();
             Assert.IsType<DlgBEInstallReady>(w.CurrentPage);
             Assert.Equal(saveData, sd.GetString("/SAVEDATA:"));
+
+            // Back on the page, the other choice replaces it.
+            w.Back();
+            Pages.Click(Pages.Control<RadioButton>(w.CurrentPage, choice == "removeBEOnly" ? "removeBEandData" : "removeBEOnly"));
+            w.Next();
+            Assert.Equal(saveData == "0" ? "1" : "0", sd.GetString("/SAVEDATA:"));
             w.Close();
         }
 

@@ -62,12 +62,14 @@ namespace SSRSeqDlgs.Tests
         public void Job3_UpgradeCopiesThePreviousProductAndItsFeatures()
         {
             Machine m = new Machine("older");
-            m.SetProducts(Machine.Product(Machine.ProductCode, Machine.UpgradeCode, "11.0.1000.0", "Agent,Console"));
+            // An install location longer than 200 characters comes back whole.
+            string dest = "\\Alvovio\\" + new string('x', 300) + "\\";
+            m.SetProducts(Machine.Product(Machine.ProductCode, Machine.UpgradeCode, "11.0.1000.0", "Agent,Console").Replace("\t\\Alvovio\\\t", "\t" + dest + "\t"));
             Assert.Equal(0, m.Run("/S:"));
             Assert.Equal("11.0.1000.0", m.Shared("SSR_PREVIOUS_INSTALLED_PRODUCTVERSION"));
             Assert.Equal(Machine.ProductCode, m.Shared("SSR_PREVIOUS_INSTALLED_PRODUCTGUID"));
             Assert.Equal(Machine.Package, m.Shared("SSR_PREVIOUS_INSTALLED_CACHELOCATION"));
-            Assert.Equal("\\Alvovio\\", m.Shared("/PREVDEST:"));
+            Assert.Equal(dest, m.Shared("/PREVDEST:"));
             Assert.Equal("", m.Shared("/SERVICE:"));
             Assert.Equal("", m.Shared("/CONSOLE:"));
             Assert.Null(m.Shared("/GRO:"));

@@ -47,11 +47,13 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
             retval = Gather();
             if (retval != 0)
             {
+                Cursor.Current = Cursors.Default;
                 return retval;
             }
             retval = SendTelemetry();
             if (retval != 0)
             {
+                Cursor.Current = Cursors.Default;
                 return retval;
             }
             Cursor.Current = Cursors.Default;

@@ -25,6 +25,7 @@ typedef uintptr_t MSIHANDLE;
 #define ERROR_UNKNOWN_PROPERTY 1608
 #define ERROR_INSTALL_PACKAGE_OPEN_FAILED 1619
 #define ERROR_UNKNOWN_PATCH 1647
+#define ERROR_SUCCESS_REBOOT_REQUIRED 3010
 
 /* ---- handles: index + 1 into a table of libmsi objects ---- */
 #define MAX_HANDLES 4096
@@ -243,13 +244,18 @@ static char *query_all(LibmsiDatabase *db, const char *sql, LibmsiRecord *params
     return g_string_free(out, FALSE);
 }
 
-static char *property(LibmsiDatabase *db, const char *name)
+static char *lookup(LibmsiDatabase *db, const char *sql, const char *name)
 {
     LibmsiRecord *params = libmsi_record_new(1);
     libmsi_record_set_string(params, 1, name);
-    char *value = query_all(db, "SELECT `Value` FROM `Property` WHERE `Property` = ?", params, "");
+    char *value = query_all(db, sql, params, "");
     g_object_unref(params);
     return value;
+}
+
+static char *property(LibmsiDatabase *db, const char *name)
+{
+    return lookup(db, "SELECT `Value` FROM `Property` WHERE `Property` = ?", name);
 }
 
 /* NAME=value or NAME="value with spaces" from a command line; NULL when absent. */
@@ -316,6 +322,10 @@ unsigned MsiInstallProduct(const char *package, const char *cmdline)
         g_ptr_array_add(rows, row);
     }
     if (ret == ERROR_SUCCESS && !save(rows)) ret = ERROR_INSTALL_FAILURE;
+    /* A package that schedules a restart succeeds with 3010 under REBOOT=ReallySuppress. */
+    char *reboot = lookup(db, "SELECT `Action` FROM `InstallExecuteSequence` WHERE `Action` = ?", "ScheduleReboot");
+    if (ret == ERROR_SUCCESS && *reboot) ret = ERROR_SUCCESS_REBOOT_REQUIRED;
+    g_free(reboot);
     g_ptr_array_free(rows, TRUE);
     g_free(code); g_free(features); g_free(dir); g_free(add); g_free(remove); g_free(path);
     g_object_unref(db);
