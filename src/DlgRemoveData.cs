@@ -32,7 +32,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         public override int SaveParamsToSharedData()
         {
             // The remove-data choice writes "0" and the keep-data choice "1". A silent run keeps
-            // the /SAVEDATA: value of the command line unless the remove-all switch chose here.
+            // the command line's /SAVEDATA: value, unless /REMOVEALL: ticked remove-data in OnShow.
             if (this.removeBEandData.Checked)
             {
                 m_sharedData.SetString(SSRInstallDefines.SWITCH_SAVEDATA, "0");
