@@ -128,7 +128,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             int retCode = 0;
             //Do we need Media?
-            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == 1)
+            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE)
             {
                 SSRInstInfo serialInfo = (SSRInstInfo)m_sharedData.GetObject("SERIALINFO");
                 bool bNeedsMedia = serialInfo.NeedsMedia();

@@ -119,7 +119,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             CRegOps regOps = new CRegOps();
             // This default is kept if the read fails, so a failed read never counts as "TRUE".
             string value = "FALSE";
-            bool m_bUpdateInstallMode = m_sharedData.GetInt("SSR_INSTALL_MODE") == 1;
+            bool m_bUpdateInstallMode = m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
             bool m_bUninstall = m_sharedData.stringDictionary.ContainsKey("/UNINSTALL:");
 
             if (regOps.IsValidValue("TelemetryStatus", @"SOFTWARE\Alvovio\Alvovio System Recovery", RegistryHive.LocalMachine, string.Empty) && (regOps.ReadRegValue(ref value, "TelemetryStatus", @"SOFTWARE\Alvovio\Alvovio System Recovery", RegistryHive.LocalMachine, string.Empty) == 0))

@@ -106,7 +106,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
             // In mode 4 the telemetry choice is hidden and forced off, so OnNext stores false for
             // it.
-            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == 4)
+            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE)
             {
                 telemetryCheckBoxWelcome.Visible = false;
                 telemetryLinkLabelWelcome.Visible = false;
@@ -128,17 +128,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             // unsupported text. Any other mode keeps the designer text.
             m_DlgController.SetCurrentDlgValues();
             SSRInstInfo inst_info = (SSRInstInfo)m_sharedData.GetObject("SERIALINFO");
-            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == 2) //suppourted Upgrade
+            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_UPGRADE_MODE) //suppourted Upgrade
             {
                 Logger.Log_Write("Supported Upgrade mode");
                 m_lblWelAgreementText.Text = string.Format(Resources.string_SUPPORTEDUPGRADETEXT, m_sharedData.GetString("SSR_PREVIOUS_INSTALLED_PRODUCT"), m_sharedData.GetString("/PREVDEST:"));
             }
-            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == 4) //Minor Upgrade
+            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE) //Minor Upgrade
             {
                 Logger.Log_Write("Minor Upgrade mode");
                 m_lblWelAgreementText.Text = string.Format(Resources.string_SUPPORTEDUPGRADETEXT, m_sharedData.GetString("SSR_PREVIOUS_INSTALLED_PRODUCT"), m_sharedData.GetString("/PREVDEST:"));
             }
-            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == -1) //un suppurted upgrade
+            if (m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_LEGACY_PRODUCT_UPGRADE_MODE) //un suppurted upgrade
             {
                 Logger.Log_Write("Legacy Upgrade mode");
                 m_lblWelAgreementText.Text = string.Format(Resources.string_UNSUPPORTEDUPGRADETEXT, m_sharedData.GetString("SSR_PREVIOUS_INSTALLED_PRODUCT"),m_sharedData.GetString("/PREVDEST:"));

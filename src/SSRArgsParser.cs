@@ -56,7 +56,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 			{
 				// Repair or modify mode returns inside this branch, so in those modes the
 				// parameter file is never read and the registry feature state is used instead.
-				if((pSharedData.GetBool("BE_BOOL_INSTALL_REPAIR_MODE") == true) || (pSharedData.GetInt("SSR_INSTALL_MODE") == 1))
+				if((pSharedData.GetBool("BE_BOOL_INSTALL_REPAIR_MODE") == true) || (pSharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE))
 				{
 					Logger.Log_Write("Parsing registry file.  Processing...");
 					string strMajorVersion;

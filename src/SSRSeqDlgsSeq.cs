@@ -102,7 +102,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             // The forced-reboot check runs only when nothing was found installed. It can turn a
             // fresh install into maintenance (1) when leftover cached media and registry keys are
             // present.
-            if (m_InstMode == 0)
+            if (m_InstMode == SSRInstallDefines.INT_INSTALL_REGULAR_MODE)
             {
                 m_InstMode = CheckForceRebootCase();
             }
@@ -171,19 +171,19 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             {
                 dialogs = GetUninstallDialogs();
             }
-            else if (m_InstMode == 1)
+            else if (m_InstMode == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE)
             {
                 dialogs = GetMaintenanceDialogs();
             }
-            else if (m_InstMode == 2)
+            else if (m_InstMode == SSRInstallDefines.INT_INSTALL_UPGRADE_MODE)
             {
                 dialogs = GetMajorUpgradeDialogs();
             }
-            else if (m_InstMode == 4)
+            else if (m_InstMode == SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE)
             {
                 dialogs = GetMinorUpgradeDialogs();
             }
-            else if (m_InstMode == -1)
+            else if (m_InstMode == SSRInstallDefines.INT_LEGACY_PRODUCT_UPGRADE_MODE)
             {
                 dialogs = GetMajorUpgradeDialogs();
             }
@@ -468,7 +468,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             }
 
             //Block unsupported upgrade
-            if (m_InstMode == -1)
+            if (m_InstMode == SSRInstallDefines.INT_LEGACY_PRODUCT_UPGRADE_MODE)
             {
                 string strMsg = String.Format(Resources.string_BLOCK_UNSUPPORTED_UPGRADE,
                     pSharedData.GetString("SSR_PREVIOUS_INSTALLED_PRODUCT"), pSharedData.GetString("SSR_PREVIOUS_INSTALLED_PRODUCTVERSION"));
@@ -522,9 +522,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         private bool InitializeUpgradeInstall(SharedData pSharedData)
         {
 
-            if ((m_InstMode == 2) ||
-                (m_InstMode == -1) ||
-                (m_InstMode == 4))
+            if ((m_InstMode == SSRInstallDefines.INT_INSTALL_UPGRADE_MODE) ||
+                (m_InstMode == SSRInstallDefines.INT_LEGACY_PRODUCT_UPGRADE_MODE) ||
+                (m_InstMode == SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE))
             {
                 Logger.Log_Write("upgrade mode");
 
@@ -548,7 +548,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         private void InitializeFirstTimeInstall(SharedData pSharedData)
         {
-            if (m_InstMode == 0)
+            if (m_InstMode == SSRInstallDefines.INT_INSTALL_REGULAR_MODE)
             {
                 SetDefaultLanguage(pSharedData);
             }
@@ -652,7 +652,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         protected bool CheckForMaintRedirect()
         {
-            if (m_InstMode == 1)
+            if (m_InstMode == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE)
             {
                 Logger.Log_Write("Running in Maintenance Mode");
                 try
@@ -735,7 +735,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         private void InitializeMaintenanceInstall(SharedData pSharedData, SSRInstInfo serial)
         {
-            if (m_InstMode == 1)
+            if (m_InstMode == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE)
             {
                 string strMaintenancePath = GetMaintenancePath("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}"); ;
                 string strParamsPah = String.Format("{0}\\{1}", strMaintenancePath, "SSRInstParams.prm");
@@ -850,9 +850,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         private bool InitializeInstallInfo(SharedData pSharedData, ref SSRInstInfo serial)
         {
-            if (m_InstMode != 1 &&
-                m_InstMode != 2 &&
-                m_InstMode != -1)
+            if (m_InstMode != SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE &&
+                m_InstMode != SSRInstallDefines.INT_INSTALL_UPGRADE_MODE &&
+                m_InstMode != SSRInstallDefines.INT_LEGACY_PRODUCT_UPGRADE_MODE)
             {
                 pSharedData.SetString("SSR_BOOL_INSTALL_FRESH", "");
                 pSharedData.SetBool("SSR_BOOL_INSTALL_TYPICAL", true);
@@ -907,16 +907,16 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 if (File.Exists(path1 + "\\SSRSeqDlgs.dll") && regOps.IsValidKey(strRegPath, RegistryHive.LocalMachine) && regOps.IsValidKey(@"SOFTWARE\Alvovio\Alvovio System Recovery\11.0", RegistryHive.LocalMachine))
                 {
                     Logger.Log_Warning("Force Reboot Case detected");
-                    return 1;
+                    return SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
                 }      
             }
             catch (Exception ex)
             {
                 Logger.Log_Write(ex.Message);
-                return 0;
+                return SSRInstallDefines.INT_INSTALL_REGULAR_MODE;
             }
 
-            return 0;
+            return SSRInstallDefines.INT_INSTALL_REGULAR_MODE;
         }
 
         /// <summary>
@@ -984,17 +984,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                                 if (MsiGetPatchInfo("{17D20094-AC03-4780-A5F5-6D24EEBD1762}", "LocalPackage", value, ref valueLength) == 0 && value.ToString() != "")
                                 {
                                     Logger.Log_Write(value.ToString());
-                                    return 1;
+                                    return SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
                                 }
 
-                                return 4;
+                                return SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE;
                             }
                             else if ((strInstalledVersion == Currentver) || (CurrentMediaMSIver == "") || (CurrentMediaMSIver == strInstalledVersion))
                             {
                                 if (strProductCode == ProductCode.ToString())
                                 {
                                     //this is maintenance mode
-                                    return 1;
+                                    return SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
                                 }
                             }
                             // Same product code at any other version is a minor upgrade. Only the
@@ -1003,17 +1003,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             if (strProductCode == ProductCode.ToString())
                             {
                                 Logger.Log_Write("Minor upgrade mode");
-                                return 4;
+                                return SSRInstallDefines.INT_INSTALL_MINOR_UPGRADE_MODE;
                             }
                             else if (ProductCode.ToString() == "{A8EA8A55-FDBE-4875-B598-DDC15B298290}" && InstalledVersionMajor.ToString() == "9")
                             {
                                 Logger.Log_Write("Major Upgrade mode 9.0");
-                                return 2;
+                                return SSRInstallDefines.INT_INSTALL_UPGRADE_MODE;
                             }
                             else if (ProductCode.ToString() == "{BB469E25-F875-4BAE-A64C-2B02FF7EB22B}" && InstalledVersionMajor.ToString() == "10")
                             {
                                 Logger.Log_Write("Major Upgrade mode 10.0");
-                                return 2;
+                                return SSRInstallDefines.INT_INSTALL_UPGRADE_MODE;
                             }
                         }
                         index++;
@@ -1066,7 +1066,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                                 Logger.Log_Write("Installed Verion Detected is - " + strInstalledVersion);
                                 Logger.Log_Write("Installed Product Name is - " + strProductName);
                                 Logger.Log_Write("Installed Product Code Detected is - " + ProductCode.ToString());
-                                return -1;
+                                return SSRInstallDefines.INT_LEGACY_PRODUCT_UPGRADE_MODE;
                             }
                             index++;
                         }
@@ -1084,7 +1084,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 }
             }
             //Fresh install
-            return 0;
+            return SSRInstallDefines.INT_INSTALL_REGULAR_MODE;
         }
 
         /// <summary>
