@@ -270,13 +270,13 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
             bool bLocalInstall = m_sharedData.GetBool("SHARED_BOOL_INSTALL_LOCAL", true);
 
-            if (feature.CurrentStatus == 1)
+            if (feature.CurrentStatus == FeatureItem.INCLUDE_THIS_FEATURE)
             {
-                feature.CurrentStatus = 0;
+                feature.CurrentStatus = FeatureItem.DO_NOT_INCLUDE_THIS_FEATURE;
             }
             else
             {
-                feature.CurrentStatus = 1;
+                feature.CurrentStatus = FeatureItem.INCLUDE_THIS_FEATURE;
             }
 
             // GRO and AGENT are nested under the console node, so selecting either one also forces
@@ -291,7 +291,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     FeatureItem consoleFeature = (FeatureItem)treeViewFeatures.Nodes[0].Nodes[consoleIdx - 1];
                     if ((consoleFeature.IsInstalling == false) && (feature.IsInstalling == true))
                     {
-                        consoleFeature.CurrentStatus = 1;
+                        consoleFeature.CurrentStatus = FeatureItem.INCLUDE_THIS_FEATURE;
                     }
                 }
             }
@@ -302,10 +302,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             if (feature.Switch == "/CONSOLE:" && feature.IsInstalling == false)
             {
                 FeatureItem childFeature = (FeatureItem)feature.Nodes[0];
-                childFeature.CurrentStatus = 0;
+                childFeature.CurrentStatus = FeatureItem.DO_NOT_INCLUDE_THIS_FEATURE;
 
                 childFeature = (FeatureItem)feature.Nodes[1];
-                childFeature.CurrentStatus = 0;
+                childFeature.CurrentStatus = FeatureItem.DO_NOT_INCLUDE_THIS_FEATURE;
             }
 
             /// Select the curr node to force the treeview to update w/ the current

@@ -149,8 +149,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 if (mySysDrvFreeSpace < DEFAULT_BEWS_REQSYSSPACE_KILOBYTES)
                 {
                     szErrMsg = Resources.string_ADDITIONALSPACE_ERROR;
-                    // 100 is the reserve of 102,400 KB written out in MB; change both together.
-                    string szMsgStr = string.Format(szErrMsg, mySysDrvName.Substring(0, 2), 100);
+                    string szMsgStr = string.Format(szErrMsg, mySysDrvName.Substring(0, 2), DEFAULT_BEWS_REQSYSSPACE_KILOBYTES / 1024);
                     MessageBox.Show(this, szMsgStr, Resources.string_PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return -1;
                 }

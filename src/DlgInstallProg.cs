@@ -326,8 +326,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
 							regKeySoftware = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Alvovio\\SyvenorInstall", true);
 							regKeySoftware.SetValue("Cancel Install", 1);
-                            // -1 is stored as the failed installer id to mark a user cancel.
-                            m_sharedData.SetString("SHARED_STRING_FAILED_INSTALLER_ID", (-1).ToString());
+                            m_sharedData.SetString("SHARED_STRING_FAILED_INSTALLER_ID", SSRInstallDefines.INSTALLER_ID_USER_CANCEL.ToString());
 						}
 						else
 						{

@@ -141,7 +141,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 int nSizeRequired = 0;
 
                 // This is the base size before the feature sizes are added.
-                nSizeRequired = 665600;
+                nSizeRequired = SSRInstallDefines.MIN_SIZE_OF_SSR_INSTALL;
 
                 SSRInstInfo serialInformation = (SSRInstInfo)m_sharedData.GetObject("SERIALINFO");
 
@@ -157,15 +157,15 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     m_sharedData.SetString(feature.Switch, "");
 
                     nSizeRequired += feature.DiskSize;
-                    feature.InitialStatus = 1;
-                    feature.CurrentStatus = 1;
+                    feature.InitialStatus = FeatureItem.INCLUDE_THIS_FEATURE;
+                    feature.CurrentStatus = FeatureItem.INCLUDE_THIS_FEATURE;
                 }
 
                 // Add additional products on top of the nSizeRequired
                 if (serialInformation.IsDotNet4Installed() == false)
                 {
                     // The framework size is added only when .NET 4 is not already installed.
-                    nSizeRequired = nSizeRequired + 2097152; //Microsoft .NET FRAMEWORK PRODUCT SIZE
+                    nSizeRequired = nSizeRequired + SSRInstallDefines.SIZE_DOTNET4;
                 }
 
                 m_sharedData.SetInt("INST_REQUIRED_DISK_SIZE", nSizeRequired);

@@ -119,7 +119,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             IntPtr database = IntPtr.Zero;
             IntPtr view = IntPtr.Zero;
             IntPtr record = IntPtr.Zero;
-            uint valueSize = (uint)1024;
+            uint valueSize = SSRInstallDefines.DEFAULT_STRING_LENGTH;
             StringBuilder value = new StringBuilder((int)valueSize);
             string sMSIProductVersion = "";
             string SSRInstDir = Application.StartupPath;
@@ -933,12 +933,12 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             uint Version = 0;
             uint index = 0;
             StringBuilder ProductCode = new StringBuilder(200);
-            StringBuilder InstalledProductName = new StringBuilder(1024);
-            StringBuilder InstalledVersionString = new StringBuilder(1024);
-            StringBuilder InstalledVersionMajor = new StringBuilder(1024);
-            uint cchInstalledProductName = 1024;
-            uint cchInstalledVersionMajor = 1024;
-            uint cchInstalledVersionString = 1024;
+            StringBuilder InstalledProductName = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
+            StringBuilder InstalledVersionString = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
+            StringBuilder InstalledVersionMajor = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
+            uint cchInstalledProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+            uint cchInstalledVersionMajor = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+            uint cchInstalledVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
             Logger.Log_Write("Installed Verion Detected is - " + strInstalledVersion);
 
             // Scan through all BEWS version available.
@@ -953,9 +953,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     {
                         // Each read leaves its size at the value's length, so every product starts
                         // again from the buffers' 1024 characters.
-                        cchInstalledProductName = 1024;
-                        cchInstalledVersionMajor = 1024;
-                        cchInstalledVersionString = 1024;
+                        cchInstalledProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                        cchInstalledVersionMajor = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                        cchInstalledVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         Major = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
                         ProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
                         Version = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
@@ -978,8 +978,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             if (CurrentMediaMSIver != Currentver && strProductCode == ProductCode.ToString() && strInstalledVersion == CurrentMediaMSIver)
                             {
                                 //Check for AdminImage here if rc.msp already exists on the cached media fallback to maintenance mode
-                                uint valueLength = (uint)1024;
-                                uint valueSize = (uint)1024;
+                                uint valueLength = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                                uint valueSize = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                                 StringBuilder value = new StringBuilder((int)valueSize);
                                 if (MsiGetPatchInfo("{17D20094-AC03-4780-A5F5-6D24EEBD1762}", "LocalPackage", value, ref valueLength) == 0 && value.ToString() != "")
                                 {
@@ -1040,9 +1040,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 // empty outputs. Any readable match found here returns -1, which blocks setup
                 // later.
                 index = 0;
-                cchInstalledProductName = 1024;
-                cchInstalledVersionMajor = 1024;
-                cchInstalledVersionString = 1024;
+                cchInstalledProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                cchInstalledVersionMajor = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                cchInstalledVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                 strInstalledVersion = "";
                 strProductName = "";
 
@@ -1052,9 +1052,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     {
                         try
                         {
-                            cchInstalledProductName = 1024;
-                            cchInstalledVersionMajor = 1024;
-                            cchInstalledVersionString = 1024;
+                            cchInstalledProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                            cchInstalledVersionMajor = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                            cchInstalledVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                             Major = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
                             ProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
                             Version = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
@@ -1337,7 +1337,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             IntPtr database = IntPtr.Zero;
             IntPtr view = IntPtr.Zero;
             IntPtr record = IntPtr.Zero;
-            uint valueSize = (uint)1024;
+            uint valueSize = SSRInstallDefines.DEFAULT_STRING_LENGTH;
             StringBuilder value = new StringBuilder((int)valueSize);
             string strMSIPath = Application.StartupPath + @"\Media\Alvovio System Recovery.msi";
             string sMSIProductEdition = "";

@@ -31,7 +31,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
             if (!sd.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_DEST))
             {
-                StringBuilder previousDestPath = new StringBuilder(1024);
+                StringBuilder previousDestPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
                 String prodName = "";
                 String strVersion = "";
                 String prodCode = "";
@@ -192,17 +192,17 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             UInt32 retStatusCachePath = 2;
             UInt32 productIndex = 0;
             StringBuilder szInstalledProductCode = new StringBuilder(200);
-            StringBuilder szInstalledProductName = new StringBuilder(1024);
-            StringBuilder szInstalledInstallationPath = new StringBuilder(1024); ;
-            StringBuilder szInstalledVersionString = new StringBuilder(1024); ;
-            StringBuilder szInstalledCacheInstallerPath = new StringBuilder(1024); ;
+            StringBuilder szInstalledProductName = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
+            StringBuilder szInstalledInstallationPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
+            StringBuilder szInstalledVersionString = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
+            StringBuilder szInstalledCacheInstallerPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
             // Each size is passed by ref and updated by each call, so it is set back to the
             // buffer's 1024 characters for every product. The version call uses sizeProductCode
             // as its size.
-            UInt32 sizeProductCode = 1024;
-            UInt32 sizeProductName = 1024;
-            UInt32 sizeInstallPath = 1024;
-            UInt32 sizeCachePath = 1024;
+            UInt32 sizeProductCode = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+            UInt32 sizeProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+            UInt32 sizeInstallPath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+            UInt32 sizeCachePath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
 
             try
             {
@@ -210,10 +210,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 {
                     try
                     {
-                        sizeProductCode = 1024;
-                        sizeProductName = 1024;
-                        sizeInstallPath = 1024;
-                        sizeCachePath = 1024;
+                        sizeProductCode = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                        sizeProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                        sizeInstallPath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                        sizeCachePath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         retStatusVer = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_VERSIONSTRING, szInstalledVersionString, ref sizeProductCode);
                         retStatusName = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_INSTALLEDPRODUCTNAME, szInstalledProductName, ref sizeProductName);
                         retStatusInstallPath = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_INSTALLLOCATION, szInstalledInstallationPath, ref sizeInstallPath);

@@ -36,7 +36,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         SharedData mData;
         public List<FeatureItem> featureList = new List<FeatureItem>();
-        public int iFeatureCount = 7; // Default SSR count
+        public int iFeatureCount = SSRInstallDefines.INT_TOTAL_FEATURES;
 
         public bool BuildingList;
 
@@ -130,8 +130,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             //If dot net is not installed we need approximately 2 GB to install it.
             if (!ssrInstInfo.IsDotNet4Installed())
             {
-                // 2048 * 1024 KB adds 2 GB, which keeps the total in KB.
-                size += 2048 * 1024;
+                size += SSRInstallDefines.SIZE_DOTNET4;
             }
 
             // Stored in KB and read by DlgChooseTarget.OnShow as m_RequiredInstallSpace.
@@ -142,7 +141,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             // The base size is in KB. With the product entry and all seven features at 10 each,
             // the total is 665,600 + 80 = 665,680.
-            int totalSize = 665600; //BEWS will install is bytecount is this 
+            int totalSize = SSRInstallDefines.MIN_SIZE_OF_SSR_INSTALL;
 
             foreach (FeatureItem feature in featureList)
             {

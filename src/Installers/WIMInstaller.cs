@@ -28,7 +28,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Installers
             ProductName = Resources.string_WIM;
             EstimatedInstallTime = string.Format(Resources.string_MINUTES, WIM_ESTIMATED_INSTALL_TIME);
 
-            InstallerID = 10;
+            InstallerID = SSRInstallDefines.INSTALLER_ID_WIM;
         }
 
         public override int StartInstall(BaseDialog dlg)
