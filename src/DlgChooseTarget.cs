@@ -205,9 +205,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             {
                 if ((d.DriveType == DriveType.Fixed) && (d.IsReady))
                 {
-                    // Despite its name, this value is in KB, which is the unit used for comparison
-                    // with m_RequiredInstallSpace.
-                    long availBytes = d.AvailableFreeSpace / 1024;
+                    long availKB = d.AvailableFreeSpace / 1024;
 
                     // Build Available Drive List
                     ListViewItem lviTemp = new ListViewItem(d.Name);
@@ -217,7 +215,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     if (d.Name.CompareTo(mySysDrvName) == 0)
                     {
                         // store free space for downstream comparisons
-                        mySysDrvFreeSpace = availBytes;
+                        mySysDrvFreeSpace = availKB;
                         // The system drive always shows the reserve and also shows the install
                         // size only when it is the destination.
                         long reqSpaceKB = DEFAULT_BEWS_REQSYSSPACE_KILOBYTES;
@@ -255,7 +253,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             lviTemp.SubItems.Add("0");
                         }
 
-                        if (availBytes < m_RequiredInstallSpace)
+                        if (availKB < m_RequiredInstallSpace)
                         {
                             lviTemp.UseItemStyleForSubItems = true;
                             lviTemp.ForeColor = Color.Red;

@@ -148,7 +148,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     LocateMediaDlg dlg = new LocateMediaDlg(msitype);
 
                     //Before we even prompt, check the last known good location
-                    bool bMediaPromptRequired = false;
+                    bool bMediaFound = false;
                     string lastUsedSource = ""; 
                     string MediaPath="";
                     string strMediaPath;
@@ -166,9 +166,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                                 MediaPath = MediaPath.Substring(0, MediaPath.LastIndexOf(@"\"));
                                 MediaPath = MediaPath.Substring(0, MediaPath.LastIndexOf(@"\"));
                                 MediaPath = MediaPath.Substring(0, MediaPath.LastIndexOf(@"\"));
-                                // The flag here means a source was found, so the prompt is
-                                // skipped.
-                                bMediaPromptRequired = true;
+                                bMediaFound = true;
                                 m_sharedData.SetString("CURR_MEDIA_PATH", MediaPath);
                             }
                         }
@@ -179,7 +177,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     }
 
 
-                    if (!bMediaPromptRequired)
+                    if (!bMediaFound)
                     {
                         //Check last good known source for backup exec.  Now that we know where they
                         //installed ssr from, check for the key that captures the last known good media
@@ -218,13 +216,13 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                                 //Update the products own registry key to point to the last known
                                 //good media path.
                                 serialInfo.SetMSIMediaKey(fullMediaPath, "{5F5EF5EB-47BF-4717-A244-83EF3E63B335}");
-                                bMediaPromptRequired = true;
+                                bMediaFound = true;
                             }
                         }
 
                     }
 
-                    if (!bMediaPromptRequired)
+                    if (!bMediaFound)
                     {
                         DialogResult d= dlg.ShowDialog();
                         if (d != DialogResult.OK)
@@ -248,7 +246,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             fullMediaPath = strMediaPath + @"\SSRx64\Install\Media";
                         }
                         serialInfo.SetMSIMediaKey(fullMediaPath, "{5F5EF5EB-47BF-4717-A244-83EF3E63B335}");
-                        bMediaPromptRequired = true;
+                        bMediaFound = true;
                     }                    
                 }
 

@@ -119,12 +119,12 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             CRegOps regOps = new CRegOps();
             // This default is kept if the read fails, so a failed read never counts as "TRUE".
             string value = "FALSE";
-            bool m_bUpdateInstallMode = m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
-            bool m_bUninstall = m_sharedData.stringDictionary.ContainsKey("/UNINSTALL:");
+            bool bUpdateInstallMode = m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
+            bool bUninstall = m_sharedData.stringDictionary.ContainsKey("/UNINSTALL:");
 
             if (regOps.IsValidValue("TelemetryStatus", @"SOFTWARE\Alvovio\Alvovio System Recovery", RegistryHive.LocalMachine, string.Empty) && (regOps.ReadRegValue(ref value, "TelemetryStatus", @"SOFTWARE\Alvovio\Alvovio System Recovery", RegistryHive.LocalMachine, string.Empty) == 0))
             {
-                if (value.Equals("TRUE") && !m_bUpdateInstallMode && !m_bUninstall && (m_sharedData.stringDictionary.ContainsKey("SURVEYFINISH_CHECKED")))
+                if (value.Equals("TRUE") && !bUpdateInstallMode && !bUninstall && (m_sharedData.stringDictionary.ContainsKey("SURVEYFINISH_CHECKED")))
                     return false;
                 else
                     return true;
@@ -307,43 +307,43 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// Partial input, such as "1" typed before "10", passes because "1" is itself an entry. A
         /// box that matches none of the three names always gets false.
         /// </summary>
-        private bool VerifySurveyItems(ComboBox cbSelectdItem)
+        private bool VerifySurveyItems(ComboBox cbSelectedItem)
         {
-            if ((cbSelectdItem.Name == this.cbAlvovioRecommend.Name) 
-                || (cbSelectdItem.Name == this.cbBERecommend.Name))
+            if ((cbSelectedItem.Name == this.cbAlvovioRecommend.Name) 
+                || (cbSelectedItem.Name == this.cbBERecommend.Name))
             {
                 // The box text is compared exactly with the entries that SurveyScaleList adds.
-                if ((cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_NOTAPPLICABLE) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_10EXTREMELYLIKELY) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_9) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_8) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_7) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_6) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_5NEILIKENORUNLIKE) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_4) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_3) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_2) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_1) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_0NOTATALLLIKELY) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_CLICKHERE) == 0))
+                if ((cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_NOTAPPLICABLE) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_10EXTREMELYLIKELY) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_9) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_8) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_7) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_6) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_5NEILIKENORUNLIKE) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_4) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_3) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_2) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_1) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_0NOTATALLLIKELY) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_CLICKHERE) == 0))
                 {
                     return true;
                 }
             }
-            else if (cbSelectdItem.Name == this.cbBEInstallExperience.Name)
+            else if (cbSelectedItem.Name == this.cbBEInstallExperience.Name)
             {
-                if ((cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_10EXTREMELYSATISFIED) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_9) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_8) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_7) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_6) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_5NEISATISNORDISSSATIS) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_4) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_3) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_2) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_1) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_0NOTATALLSATISFIED) == 0) ||
-                    (cbSelectdItem.Text.CompareTo(Resources.string_INSTALLSURVEY_CLICKHERE) == 0))
+                if ((cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_10EXTREMELYSATISFIED) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_9) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_8) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_7) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_6) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_5NEISATISNORDISSSATIS) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_4) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_3) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_2) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_1) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_0NOTATALLSATISFIED) == 0) ||
+                    (cbSelectedItem.Text.CompareTo(Resources.string_INSTALLSURVEY_CLICKHERE) == 0))
                 {
                     return true;
                 }

@@ -61,9 +61,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 					Logger.Log_Write("Parsing registry file.  Processing...");
 					string strMajorVersion;
 					string strRegKey;
-					string strInstallDirValue;
+					string strRegValue;
 
-					strInstallDirValue = "";
+					strRegValue = "";
 
 					string strAssemblyName = Assembly.GetAssembly(GetType()).Location;
 					FileVersionInfo info = FileVersionInfo.GetVersionInfo(strAssemblyName);
@@ -83,19 +83,19 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//INSTALLDIR
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "InstallDir", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue != "")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "InstallDir", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue != "")
 							{
-								pSharedData.SetString("/DEST:", strInstallDirValue);
+								pSharedData.SetString("/DEST:", strRegValue);
 							}
 
 							///////////////////
 							//AGENT
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeatureAgent", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeatureAgent", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								// A feature is selected by the presence of its switch, so an empty
 								// value is enough. Any registry value other than exactly "Y"
@@ -106,9 +106,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//BROWSER
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeatureBrowser", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeatureBrowser", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								pSharedData.SetString("/BROWSER:", "");
 							}
@@ -116,9 +116,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//AGENT
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeaturePush", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeaturePush", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								pSharedData.SetString("/AGENT:", "");
 							}
@@ -126,9 +126,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//GRO
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeatureGRO", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeatureGRO", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								pSharedData.SetString("/GRO:", "");
 							}
@@ -136,9 +136,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//GEAR
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeatureGear", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeatureGear", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								pSharedData.SetString("/CD:", "");
 							}
@@ -146,9 +146,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//LiveUpdate
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeatureLiveUpdate", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeatureLiveUpdate", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								pSharedData.SetString("/LIVEUPDATE:", "");
 							}
@@ -156,9 +156,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 							///////////////////
 							//Console
 							///////////////////
-							strInstallDirValue = "";
-							regOps.ReadRegValue(ref strInstallDirValue, "FeatureConsole", strRegKey, RegistryHive.LocalMachine, "");
-							if(strInstallDirValue == "Y")
+							strRegValue = "";
+							regOps.ReadRegValue(ref strRegValue, "FeatureConsole", strRegKey, RegistryHive.LocalMachine, "");
+							if(strRegValue == "Y")
 							{
 								pSharedData.SetString("/CONSOLE:", "");
 							}

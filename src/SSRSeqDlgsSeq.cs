@@ -78,8 +78,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             String strFile = Assembly.GetAssembly(this.GetType()).Location;
             System.Diagnostics.FileVersionInfo pVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(strFile);
             String strCurrentProductVersion = pVersionInfo.FileVersion;
-            String strCurrentMediaMSIver = "";
-            String m_strInstalledVersion = "";
+            String strInstalledProductName = "";
+            String strInstalledVersion = "";
             string sMSIProductVersion = GetMsiversionFromMedia().Trim();
             // A media MSI version equal to this DLL's file version means no inline patch. A
             // different, nonempty version is treated as an inline patch by CheckInstalledProduct.
@@ -96,8 +96,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 Logger.Log_Write("Constructor SSRSeqDlgsSeq- Media contains inline patch-" + sMSIProductVersion);
             }
 
-            m_InstMode = CheckInstalledProduct("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}", strCurrentProductVersion, sMSIProductVersion, ref m_strInstalledVersion, ref strCurrentMediaMSIver);
-            Logger.Log_Write("Installed Verion Detected is - " + m_strInstalledVersion);
+            m_InstMode = CheckInstalledProduct("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}", strCurrentProductVersion, sMSIProductVersion, ref strInstalledVersion, ref strInstalledProductName);
+            Logger.Log_Write("Installed Verion Detected is - " + strInstalledVersion);
 
             // The forced-reboot check runs only when nothing was found installed. It can turn a
             // fresh install into maintenance (1) when leftover cached media and registry keys are
@@ -318,10 +318,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         private bool ValidateFeatureState(bool bSilent)
         {
-            String strCommndLine = Environment.CommandLine;
-            if (strCommndLine.Contains("/GRO:") || strCommndLine.Contains("/AGENT:"))
+            String strCommandLine = Environment.CommandLine;
+            if (strCommandLine.Contains("/GRO:") || strCommandLine.Contains("/AGENT:"))
             {
-                if (!strCommndLine.Contains("/CONSOLE:"))
+                if (!strCommandLine.Contains("/CONSOLE:"))
                 {
                     Logger.Log_Error("Feature GRO or Agent always coexist with feature console");
                     if (!bSilent)
@@ -369,22 +369,22 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         public bool InitSharedData(SharedData pSharedData)
         {
             //Set the current product version in shared data.
-            string pVersionInfo;
+            string strCurrentProductVersion;
             try
             {
                 // Get the path of the dll so we don't rely on the CurrentDirectory/AppPath.
                 string strFile = Assembly.GetAssembly(this.GetType()).Location;
                 System.Diagnostics.FileVersionInfo fVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(strFile);
-                pVersionInfo = fVersionInfo.FileVersion;
+                strCurrentProductVersion = fVersionInfo.FileVersion;
             }
             catch (Exception ex)
             {
                 Logger.Log_Write("Exception in reading the file version of SSRSeqDlg.dll. returning file version as 11.0.0.0." + ex.Message);
-                pVersionInfo = "11.0.0.0";
+                strCurrentProductVersion = "11.0.0.0";
             }
 
-            Logger.Log_Write("Current Product Version : " + pVersionInfo);
-            pSharedData.SetString("CURRENT_PRODUCT_VESION", pVersionInfo);
+            Logger.Log_Write("Current Product Version : " + strCurrentProductVersion);
+            pSharedData.SetString("CURRENT_PRODUCT_VESION", strCurrentProductVersion);
             // 1602 is Windows Installer's "user cancelled" code. It is the result reported by
             // every early exit below unless a later step replaces it.
             pSharedData.SetInt("SHARED_INT_RETURNCODE", 1602);
@@ -738,10 +738,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             if (m_InstMode == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE)
             {
                 string strMaintenancePath = GetMaintenancePath("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}"); ;
-                string strParamsPah = String.Format("{0}\\{1}", strMaintenancePath, "SSRInstParams.prm");
-                if (File.Exists(strParamsPah))
+                string strParamsPath = String.Format("{0}\\{1}", strMaintenancePath, "SSRInstParams.prm");
+                if (File.Exists(strParamsPath))
                 {
-                    pSharedData.SetString("/PARAMS:", strParamsPah);
+                    pSharedData.SetString("/PARAMS:", strParamsPath);
                 }
             }
         }
@@ -891,7 +891,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             Logger.Log_Write("Inside function CheckForceRebootCase");
 
-            string path1 = GetMaintenancePath("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}");
+            string strCachedMediaDir = GetMaintenancePath("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}");
 
             CRegOps regOps = new CRegOps();
             string strRegPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + Resources.string_SSR_ARP_NAME;
@@ -904,7 +904,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 // All three must hold for maintenance mode: the cached SSRSeqDlgs.dll, the
                 // uninstall entry, and the product's version key. An exception here is logged and
                 // treated as a fresh install (0).
-                if (File.Exists(path1 + "\\SSRSeqDlgs.dll") && regOps.IsValidKey(strRegPath, RegistryHive.LocalMachine) && regOps.IsValidKey(@"SOFTWARE\Alvovio\Alvovio System Recovery\11.0", RegistryHive.LocalMachine))
+                if (File.Exists(strCachedMediaDir + "\\SSRSeqDlgs.dll") && regOps.IsValidKey(strRegPath, RegistryHive.LocalMachine) && regOps.IsValidKey(@"SOFTWARE\Alvovio\Alvovio System Recovery\11.0", RegistryHive.LocalMachine))
                 {
                     Logger.Log_Warning("Force Reboot Case detected");
                     return SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE;
@@ -928,9 +928,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         private int CheckInstalledProduct(string strProductCode, String Currentver, String CurrentMediaMSIver, ref string strInstalledVersion, ref string strProductName)
         {
-            uint Major = 0;
-            uint ProductName = 0;
-            uint Version = 0;
+            uint retMajor = 0;
+            uint retProductName = 0;
+            uint retVersion = 0;
             uint index = 0;
             StringBuilder ProductCode = new StringBuilder(200);
             StringBuilder InstalledProductName = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
@@ -956,12 +956,12 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                         cchInstalledProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         cchInstalledVersionMajor = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         cchInstalledVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
-                        Major = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
-                        ProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
-                        Version = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
+                        retMajor = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
+                        retProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
+                        retVersion = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
                         // A product only counts when all three property reads succeed. A product
                         // with any unreadable property is skipped, not treated as installed.
-                        if (Major == 0 && ProductName == 0 && Version == 0)
+                        if (retMajor == 0 && retProductName == 0 && retVersion == 0)
                         {
                             strInstalledVersion = InstalledVersionString.ToString();
                             strProductName = InstalledProductName.ToString();
@@ -1055,10 +1055,10 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             cchInstalledProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                             cchInstalledVersionMajor = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                             cchInstalledVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
-                            Major = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
-                            ProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
-                            Version = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
-                            if (Major == 0 && ProductName == 0 && Version == 0)
+                            retMajor = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONMAJOR, InstalledVersionMajor, ref cchInstalledVersionMajor);
+                            retProductName = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_INSTALLEDPRODUCTNAME, InstalledProductName, ref cchInstalledProductName);
+                            retVersion = MsiDllWrapper.MsiGetProductInfo(ProductCode.ToString(), INSTALLPROPERTY_VERSIONSTRING, InstalledVersionString, ref cchInstalledVersionString);
+                            if (retMajor == 0 && retProductName == 0 && retVersion == 0)
                             {
                                 strInstalledVersion = InstalledVersionString.ToString();
                                 strProductName = InstalledProductName.ToString();

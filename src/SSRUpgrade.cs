@@ -197,9 +197,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             StringBuilder szInstalledVersionString = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
             StringBuilder szInstalledCacheInstallerPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
             // Each size is passed by ref and updated by each call, so it is set back to the
-            // buffer's 1024 characters for every product. The version call uses sizeProductCode
-            // as its size.
-            UInt32 sizeProductCode = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+            // buffer's 1024 characters for every product.
+            UInt32 sizeVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
             UInt32 sizeProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
             UInt32 sizeInstallPath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
             UInt32 sizeCachePath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
@@ -210,11 +209,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 {
                     try
                     {
-                        sizeProductCode = SSRInstallDefines.DEFAULT_STRING_LENGTH;
+                        sizeVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         sizeProductName = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         sizeInstallPath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
                         sizeCachePath = SSRInstallDefines.DEFAULT_STRING_LENGTH;
-                        retStatusVer = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_VERSIONSTRING, szInstalledVersionString, ref sizeProductCode);
+                        retStatusVer = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_VERSIONSTRING, szInstalledVersionString, ref sizeVersionString);
                         retStatusName = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_INSTALLEDPRODUCTNAME, szInstalledProductName, ref sizeProductName);
                         retStatusInstallPath = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_INSTALLLOCATION, szInstalledInstallationPath, ref sizeInstallPath);
                         retStatusCachePath = Alvovio.IFrameSDK.MSIDLL.MsiDllWrapper.MsiGetProductInfo(szInstalledProductCode.ToString(), SSRUpgrade.INSTALLPROPERTY_LOCALPACKAGE, szInstalledCacheInstallerPath, ref sizeCachePath);

@@ -274,20 +274,20 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         public void SetMSIMediaKey(string szPath, string szGuid)
         {
-            string szGuidfrmp;
+            string szPublishedGuid;
             CRegOps regOps = new CRegOps();
 
-            szGuidfrmp = BE_FormatAsMSIPublishedGuid(szGuid);
-            string regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList\Net", szGuidfrmp.ToString());
+            szPublishedGuid = BE_FormatAsMSIPublishedGuid(szGuid);
+            string regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList\Net", szPublishedGuid.ToString());
 
             // Loop until we find an empty spot in the media list
             bool isInfinite = true;
-            int mediaPan = 1;
+            int mediaIndex = 1;
             while (isInfinite)
             {
-                if (regOps.IsValidValue(mediaPan.ToString(), regKeyPath))
+                if (regOps.IsValidValue(mediaIndex.ToString(), regKeyPath))
                 {
-                    mediaPan++;
+                    mediaIndex++;
                 }
                 else
                 {
@@ -298,35 +298,35 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             try
             {
                 // OpenBaseKey opens the local HKLM (OpenRemoteBaseKey is not in Mono).
-                RegistryKey keyBaseKe = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
-                if (keyBaseKe.OpenSubKey(regKeyPath) == null)
+                RegistryKey keyBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+                if (keyBaseKey.OpenSubKey(regKeyPath) == null)
                 {
-                    keyBaseKe = keyBaseKe.CreateSubKey(regKeyPath);
+                    keyBaseKey = keyBaseKey.CreateSubKey(regKeyPath);
                 }
                 else
                 {
-                    keyBaseKe = keyBaseKe.OpenSubKey(regKeyPath, true);
+                    keyBaseKey = keyBaseKey.OpenSubKey(regKeyPath, true);
                 }
 
-                keyBaseKe.SetValue(mediaPan.ToString(), szPath, RegistryValueKind.ExpandString);
-                keyBaseKe.Close();
+                keyBaseKey.SetValue(mediaIndex.ToString(), szPath, RegistryValueKind.ExpandString);
+                keyBaseKey.Close();
 
-                regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList", szGuidfrmp.ToString());
+                regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList", szPublishedGuid.ToString());
                 // LastUsedSource has the form "n;<index>;<path>", pointing at the entry written
                 // above.
-                string strSourceVal = "n;" + mediaPan.ToString() + ";" + szPath;
-                keyBaseKe = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+                string strSourceVal = "n;" + mediaIndex.ToString() + ";" + szPath;
+                keyBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
-                if (keyBaseKe.OpenSubKey(regKeyPath) == null)
+                if (keyBaseKey.OpenSubKey(regKeyPath) == null)
                 {
-                    keyBaseKe = keyBaseKe.CreateSubKey(regKeyPath);
+                    keyBaseKey = keyBaseKey.CreateSubKey(regKeyPath);
                 }
                 else
                 {
-                    keyBaseKe = keyBaseKe.OpenSubKey(regKeyPath, true);
+                    keyBaseKey = keyBaseKey.OpenSubKey(regKeyPath, true);
                 }
-                keyBaseKe.SetValue(MSI_SOURCELIST_LASTUSED_VALUE, strSourceVal, RegistryValueKind.ExpandString);
-                keyBaseKe.Close();
+                keyBaseKey.SetValue(MSI_SOURCELIST_LASTUSED_VALUE, strSourceVal, RegistryValueKind.ExpandString);
+                keyBaseKey.Close();
             }
             catch (Exception ex)
             {

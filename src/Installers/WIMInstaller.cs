@@ -231,11 +231,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Installers
 
             CRegOps crops = new CRegOps();
 
-            string sint2KeyName = string.Format(@"{0}\{1}",
+            string strWICKeyName = string.Format(@"{0}\{1}",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall",
                 @"WIC");
             // An existing WIC uninstall key means it is already installed.
-            if (crops.IsValidKey(sint2KeyName, Microsoft.Win32.RegistryHive.LocalMachine, ""))
+            if (crops.IsValidKey(strWICKeyName, Microsoft.Win32.RegistryHive.LocalMachine, ""))
             {
                 Logger.Log_Write("Windows Imaging (WIM) is detected.");
 
