@@ -169,8 +169,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         public override bool Pass()
         {
-            bool bLocalInstall = m_sharedData.GetBool("SSR_BOOL_INSTALL_LOCAL_INST", true);
-
             bool bUsingTypicalInstall = m_sharedData.GetBool("SSR_BOOL_INSTALL_TYPICAL");
 
             //Pass it if its a typical install.
@@ -268,8 +266,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             if (feature.CurrentStatus == -1)
                 return;
 
-            bool bLocalInstall = m_sharedData.GetBool("SHARED_BOOL_INSTALL_LOCAL", true);
-
             if (feature.CurrentStatus == FeatureItem.INCLUDE_THIS_FEATURE)
             {
                 feature.CurrentStatus = FeatureItem.DO_NOT_INCLUDE_THIS_FEATURE;
@@ -349,8 +345,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         private bool BuildLocalComponentsList()
         {
             SSRInstInfo serialInformation = (SSRInstInfo)m_sharedData.GetObject("SERIALINFO");
-
-            bool bLocalInstall = m_sharedData.GetBool("SHARED_BOOL_INSTALL_LOCAL", true);
 
             // BuildingList is set while nodes are being added and reset at the end. An exception
             // in between leaves it set.

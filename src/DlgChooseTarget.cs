@@ -173,8 +173,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
         public override bool Pass()
         {
-            m_sharedData.GetBool("SSR_BOOL_INSTALL_LOCAL_INST", true);
-
             if (m_sharedData.GetBool("BE_BOOL_INSTALL_REPAIR_MODE", false))
             {
                 // No need to go any further for repairs

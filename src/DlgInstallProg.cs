@@ -159,9 +159,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                             //The product specific registry key is valid...but verify that the active
                             //source still exists on the machine. (IE: If key contains G:\1\, verify
                             //that 1 is still a valid directory.
-                            if (System.IO.Directory.Exists(lastUsedSource.ToString()))
+                            if (System.IO.Directory.Exists(lastUsedSource))
                             {
-                                MediaPath = lastUsedSource.ToString().TrimEnd('\\');
+                                MediaPath = lastUsedSource.TrimEnd('\\');
                                 //Strip off any trailing dir(s) (2006 has an extra 1 directory)-here
                                 MediaPath = MediaPath.Substring(0, MediaPath.LastIndexOf(@"\"));
                                 MediaPath = MediaPath.Substring(0, MediaPath.LastIndexOf(@"\"));

@@ -59,13 +59,11 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 Logger.Log_Write("Executing inside RunReadMe");
 
                 //Get the Readme file name
-                String ReadmeFileName = "";
-
-                ReadmeFileName = SSRSeqDlgsSeq.GetReadmeFileName(m_sharedData.GetString("/SSRLANG:"));
+                String ReadmeFileName = SSRSeqDlgsSeq.GetReadmeFileName(m_sharedData.GetString("/SSRLANG:"));
 
                 // The readme is expected in the Shared folder under the install destination, so
                 // /DEST: is assumed to end with a path separator.
-                String ReadmeFileFullName = m_sharedData.GetString("/DEST:") + String.Format(@"Shared\") + ReadmeFileName;
+                String ReadmeFileFullName = m_sharedData.GetString("/DEST:") + @"Shared\" + ReadmeFileName;
 
                 Logger.Log_Write("RunReadMe file name -" + ReadmeFileName);
 

@@ -138,10 +138,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             if (installTypicalRadioButton.Checked)
             {
-                int nSizeRequired = 0;
-
                 // This is the base size before the feature sizes are added.
-                nSizeRequired = SSRInstallDefines.MIN_SIZE_OF_SSR_INSTALL;
+                int nSizeRequired = SSRInstallDefines.MIN_SIZE_OF_SSR_INSTALL;
 
                 SSRInstInfo serialInformation = (SSRInstInfo)m_sharedData.GetObject("SERIALINFO");
 

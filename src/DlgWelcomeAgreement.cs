@@ -73,8 +73,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             // Remaps two-letter suffixes to the file name parts used on disk, for example "JP"
             // gives EULA_ja.htm and "ZH" gives EULA_zh_CN.htm.
-            string LangString = "";
-            LangString = CLangOps.GetTwoLetterLangSuffix();
+            string LangString = CLangOps.GetTwoLetterLangSuffix();
             if (LangString.ToUpper().Equals("CH"))
             {
                 LangString = "zh_TW";
@@ -127,7 +126,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             // Mode 2 and mode 4 show the same supported-upgrade text; mode -1 shows the
             // unsupported text. Any other mode keeps the designer text.
             m_DlgController.SetCurrentDlgValues();
-            SSRInstInfo inst_info = (SSRInstInfo)m_sharedData.GetObject("SERIALINFO");
             if (m_sharedData.GetInt("SSR_INSTALL_MODE") == SSRInstallDefines.INT_INSTALL_UPGRADE_MODE) //suppourted Upgrade
             {
                 Logger.Log_Write("Supported Upgrade mode");

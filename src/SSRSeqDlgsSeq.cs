@@ -737,7 +737,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         {
             if (m_InstMode == SSRInstallDefines.INT_INSTALL_MAINTENANCE_MODE)
             {
-                string strMaintenancePath = GetMaintenancePath("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}"); ;
+                string strMaintenancePath = GetMaintenancePath("{5F5EF5EB-47BF-4717-A244-83EF3E63B335}");
                 string strParamsPath = String.Format("{0}\\{1}", strMaintenancePath, "SSRInstParams.prm");
                 if (File.Exists(strParamsPath))
                 {
@@ -839,7 +839,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
             strHtmlHelpPath += "HtmlHelp.htm";
 
-            System.IO.File.WriteAllText(strHtmlHelpPath, Alvovio.BackupExec.SSRSeqDlgs.Resources.SilentSwitches.ToString());
+            System.IO.File.WriteAllText(strHtmlHelpPath, Resources.SilentSwitches);
             return strHtmlHelpPath;
         }
 

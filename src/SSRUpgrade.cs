@@ -27,11 +27,8 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         /// </summary>
         public static int InitUpgradeSharedData(SharedData sd, string szServer)
         {
-            int iStatus;
-
             if (!sd.stringDictionary.ContainsKey(SSRInstallDefines.SWITCH_DEST))
             {
-                StringBuilder previousDestPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
                 String prodName = "";
                 String strVersion = "";
                 String prodCode = "";
@@ -39,7 +36,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 String strCachedInstallerPath = "";
 
                 uint retStat;
-                retStat = 2;
 
                
                 // A status of 0 is returned only when all four properties were read for one
@@ -146,9 +142,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                         prodCode = "";
                         strCachedInstallerPath = "";
 
-                        retStat = 2;
-
-                         retStat = GetProductrelatedInfo(upgradeCode, ref prodCode, ref prodName, ref strVersion, ref strInstallPath, ref strCachedInstallerPath);
+                        retStat = GetProductrelatedInfo(upgradeCode, ref prodCode, ref prodName, ref strVersion, ref strInstallPath, ref strCachedInstallerPath);
 
                         if (strInstallPath != "" && retStat == 0)
                         {
@@ -173,8 +167,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
 
             }
 
-            iStatus = 0;
-            return iStatus;
+            return 0;
         }      
 
         /// <summary>
@@ -193,9 +186,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             UInt32 productIndex = 0;
             StringBuilder szInstalledProductCode = new StringBuilder(200);
             StringBuilder szInstalledProductName = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
-            StringBuilder szInstalledInstallationPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
-            StringBuilder szInstalledVersionString = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
-            StringBuilder szInstalledCacheInstallerPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH); ;
+            StringBuilder szInstalledInstallationPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
+            StringBuilder szInstalledVersionString = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
+            StringBuilder szInstalledCacheInstallerPath = new StringBuilder(SSRInstallDefines.DEFAULT_STRING_LENGTH);
             // Each size is passed by ref and updated by each call, so it is set back to the
             // buffer's 1024 characters for every product.
             UInt32 sizeVersionString = SSRInstallDefines.DEFAULT_STRING_LENGTH;

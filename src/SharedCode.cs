@@ -159,8 +159,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
         public bool IsDotNet4Installed()
         {
             bool retVal = false;
-            string regPath = "";
-            regPath = "SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v4\\Full";
+            string regPath = "SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v4\\Full";
             CRegOps regOps = new CRegOps();
 
             if (regOps.IsValidKey(regPath))
@@ -278,7 +277,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
             CRegOps regOps = new CRegOps();
 
             szPublishedGuid = BE_FormatAsMSIPublishedGuid(szGuid);
-            string regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList\Net", szPublishedGuid.ToString());
+            string regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList\Net", szPublishedGuid);
 
             // Loop until we find an empty spot in the media list
             bool isInfinite = true;
@@ -311,7 +310,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                 keyBaseKey.SetValue(mediaIndex.ToString(), szPath, RegistryValueKind.ExpandString);
                 keyBaseKey.Close();
 
-                regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList", szPublishedGuid.ToString());
+                regKeyPath = string.Format(@"SOFTWARE\Classes\Installer\Products\{0}\SourceList", szPublishedGuid);
                 // LastUsedSource has the form "n;<index>;<path>", pointing at the entry written
                 // above.
                 string strSourceVal = "n;" + mediaIndex.ToString() + ";" + szPath;
@@ -440,8 +439,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs
                     ClearAttributes(dir);
                 }
 
-                string[] files = null;
-                files = files = Directory.GetFiles(currentDir);
+                string[] files = Directory.GetFiles(currentDir);
 
                 foreach(string file in files)
                 {

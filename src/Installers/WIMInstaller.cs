@@ -98,8 +98,6 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Installers
             }
 
 
-            StringBuilder strBuilder = new StringBuilder(strCurrMediaPath);
-
             OperatingSystem osInfo = Environment.OSVersion;
             PlatformID pid = osInfo.Platform;
             // Major version 6 and above are NT 6.x or later. On those systems nothing is run and
@@ -178,11 +176,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Installers
 
         protected string GetWIMInstallEXE()
 	    {
-		    string strWICPath = "";
-
 		    // First looks two levels above the startup folder. In add-options mode it then tries
 		    // CURR_MEDIA_PATH.
-		    strWICPath = Application.StartupPath +  @"\..\..\WIM\wic_x64_enu.exe";
+		    string strWICPath = Application.StartupPath +  @"\..\..\WIM\wic_x64_enu.exe";
 
             Logger.Log_Write("Application.StartupPath - Current media WIC path - " + strWICPath);
 

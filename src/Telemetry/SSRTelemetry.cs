@@ -112,10 +112,9 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
                 Logger.Log_Write("Sending Telemetry items....");
                 string webAddress = "http://stats.internal.example/telemetry/stats.php?";
                 string ExternalWebAddress = "http://stats.external.example/n/p?";
-                int httpstatus = -1;
                 // The internal server is always tried first. The external server is tried only
                 // when this returns non-zero.
-                httpstatus = TransmitMessage(webAddress, strTelemetryData.ToString());
+                int httpstatus = TransmitMessage(webAddress, strTelemetryData.ToString());
                 if (httpstatus != 0)
                 {
                     Logger.Log_Write("Sending telemetry data to internal sire failed. Installer will send data to external site.");
@@ -252,7 +251,7 @@ namespace Alvovio.BackupExec.SSRSeqDlgs.Telemetry
                 WebResponse response = request.GetResponse();
                 dataStream = response.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream);
-                string responseFromServer = reader.ReadToEnd();
+                reader.ReadToEnd();
                 reader.Close();
                 dataStream.Close();
                 response.Close();
