@@ -9,7 +9,7 @@ namespace SSRSeqDlgs.Tests
         [Theory]
         [InlineData("/BOGUS:", "THE ARGUMENT IS INVALID")]
         [InlineData("/GRO:", "Feature GRO or Agent always coexist with feature console")]
-        public void Job1_RefusedSwitchEndsSetupBeforeAnyPage(string badSwitch, string reason)
+        public void RefusedSwitchEndsSetupBeforeAnyPage(string badSwitch, string reason)
         {
             Machine m = new Machine();
             Assert.Equal(1602, m.Run(badSwitch, "/S:"));
@@ -18,7 +18,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job16_HelpIsWrittenToTempAndNamed()
+        public void HelpIsWrittenToTempAndNamed()
         {
             Machine m = new Machine();
             Assert.Equal(0, m.Run("/?"));

@@ -11,14 +11,14 @@ using Xunit;
 
 namespace SSRSeqDlgs.Tests
 {
-    /// <summary>Job 10: the progress page installing through the stand-ins.</summary>
+    /// <summary>The progress page installing through the stand-ins.</summary>
     public class InstallTests
     {
         private const string Key11 = @"SOFTWARE\Alvovio\Alvovio System Recovery\11.0";
         private const string SourceList = @"SOFTWARE\Classes\Installer\Products\BE5FE5F5FB7471742A4438FEE3363B53\SourceList";
 
         [Fact]
-        public void Job10_AddAndRemoveFeatures()
+        public void AddAndRemoveFeatures()
         {
             Machine m = new Machine("installed");
             m.SetProducts(Machine.Product(Machine.ProductCode, Machine.UpgradeCode, "11.0.5000.0", "Agent,Console,GRO,Push,Browser,LiveUpdate"));
@@ -34,7 +34,7 @@ namespace SSRSeqDlgs.Tests
         [InlineData(new[] { "/S:", "/UNINSTALL:" }, "1")]
         [InlineData(new[] { "/S:", "/UNINSTALL:", "/SAVEDATA:0" }, "0")]
         [InlineData(new[] { "/S:", "/REMOVEALL:" }, "0")]
-        public void Job10_RemovalHandsOnSaveData(string[] switches, string saveData)
+        public void RemovalHandsOnSaveData(string[] switches, string saveData)
         {
             Machine m = new Machine("installed");
             Assert.Equal(0, m.Run(switches));
@@ -44,7 +44,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job10_MaintenanceRecordsTheTelemetryChoice()
+        public void MaintenanceRecordsTheTelemetryChoice()
         {
             Machine m = new Machine("installed");
             Assert.Equal(0, m.Run("/S:", "/DISABLETELEMETRY:"));
@@ -52,7 +52,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job10_MinorUpgradeInstallsMissingDotNetFirst()
+        public void MinorUpgradeInstallsMissingDotNetFirst()
         {
             Machine m = new Machine("older");
             Directory.Delete(Path.Combine(m.Dir, "reg/LocalMachine/software/microsoft/net framework setup"), true);
@@ -63,7 +63,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job10_FailedPackageReportsItsCode()
+        public void FailedPackageReportsItsCode()
         {
             Machine m = new Machine("installed");
             m.SetProducts(Machine.Product(Machine.ProductCode, Machine.UpgradeCode, "11.0.5000.0", package: "/missing.msi"));
@@ -108,7 +108,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job10_RepairFindsMediaFromLastSourceThenMediaKey()
+        public void RepairFindsMediaFromLastSourceThenMediaKey()
         {
             Assert.Equal(Machine.Root + "/out/media/SSR", RepairInTheWizard().GetString("CURR_MEDIA_PATH"));
             RegistryKey sources = Registry.LocalMachine.CreateSubKey(SourceList);

@@ -32,7 +32,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job14_MaintenanceChoiceDecidesWhatFollows()
+        public void MaintenanceChoiceDecidesWhatFollows()
         {
             SharedData sd;
             Wizard w = StartMaintenance(out sd);
@@ -58,7 +58,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job9_ReadyPageSummarisesRepairAndRemoval()
+        public void ReadyPageSummarisesRepairAndRemoval()
         {
             SharedData sd;
             Wizard w = StartMaintenance(out sd);
@@ -82,7 +82,7 @@ namespace SSRSeqDlgs.Tests
         [Theory]
         [InlineData("removeBEandData", "0")]
         [InlineData("removeBEOnly", "1")]
-        public void Job15_RemoveDataChoiceSetsSaveData(string choice, string saveData)
+        public void RemoveDataChoiceSetsSaveData(string choice, string saveData)
         {
             SharedData sd;
             Wizard w = StartMaintenance(out sd);
@@ -102,7 +102,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job7_FeatureTreeTogglesAndHandsOnSwitches()
+        public void FeatureTreeTogglesAndHandsOnSwitches()
         {
             SharedData sd;
             Wizard w = StartMaintenance(out sd);
@@ -134,7 +134,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Slip1_DisableTelemetryClearsTheMaintenanceBox()
+        public void DisableTelemetryClearsTheMaintenanceBox()
         {
             SSRSeqDlgsSeq seq;
             SharedData sd = Pages.Maintenance(out seq);
@@ -147,7 +147,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job5_LicenceGatesNextInMinorUpgrade()
+        public void LicenceGatesNextInMinorUpgrade()
         {
             SharedData sd = FreshInstall();
             sd.SetInt("SSR_INSTALL_MODE", 4);
@@ -174,7 +174,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job6_TypicalSelectsEveryFeatureAndAddsUpSizes()
+        public void TypicalSelectsEveryFeatureAndAddsUpSizes()
         {
             SharedData sd = FreshInstall();
             Wizard w = Pages.Show(sd, new BaseDialog[] { new DlgTypicalCustomType(), new DlgChooseCustom(), new DlgInstallComplete() });

@@ -32,7 +32,7 @@ namespace SSRSeqDlgs.Tests
         [InlineData("none", "{BB469E25-F875-4BAE-A64C-2B02FF7EB22B}", "10.0.0.100", "2")]
         [InlineData("legacy", null, null, "-1")]
         [InlineData("installed", "forced reboot", null, "1")]
-        public void Job2_InstallModeFoundAtConstruction(string state, string product, string version, string mode)
+        public void InstallModeFoundAtConstruction(string state, string product, string version, string mode)
         {
             Machine m = new Machine(state);
             if (product != null && product.StartsWith("{"))
@@ -59,7 +59,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job3_UpgradeCopiesThePreviousProductAndItsFeatures()
+        public void UpgradeCopiesThePreviousProductAndItsFeatures()
         {
             Machine m = new Machine("older");
             // An install location longer than 200 characters comes back whole.
@@ -79,7 +79,7 @@ namespace SSRSeqDlgs.Tests
         [Theory]
         [InlineData(@"SYSTEM\CurrentControlSet\Services\MSDTC", "Start", "int", "4", "SYM_MSDTC_ERROR")]
         [InlineData(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired", "Id", "string", "1", "YOU MUST RESTART YOUR SYSTEM")]
-        public void Job3_MachineChecksEndSetup(string key, string name, string type, string value, string message)
+        public void MachineChecksEndSetup(string key, string name, string type, string value, string message)
         {
             Machine m = new Machine("older");
             m.SetValue(key, name, type, value);
@@ -91,7 +91,7 @@ namespace SSRSeqDlgs.Tests
         [Theory]
         [InlineData(new string[0], 1602)]
         [InlineData(new[] { "/BETAOVERRIDE:" }, 0)]
-        public void Job3_BetaInstalledIsRefusedUnlessOverridden(string[] switches, int code)
+        public void BetaInstalledIsRefusedUnlessOverridden(string[] switches, int code)
         {
             Machine m = new Machine("older");
             m.SetProducts(Machine.Product(Machine.ProductCode, Machine.UpgradeCode, "11.0.0.43422"));
@@ -100,7 +100,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job3_FullSilentSelectsEveryFeature()
+        public void FullSilentSelectsEveryFeature()
         {
             Machine m = new Machine("older");
             m.SetProducts(Machine.Product(Machine.ProductCode, Machine.UpgradeCode, "11.0.1000.0", "Agent"));
@@ -110,7 +110,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job3_MaintenanceRedirectsToCachedSetup()
+        public void MaintenanceRedirectsToCachedSetup()
         {
             Machine m = new Machine("installed");
             string redirected = Path.Combine(m.Dir, "redirected.txt");
@@ -126,7 +126,7 @@ namespace SSRSeqDlgs.Tests
         [InlineData(null, "DE")]
         [InlineData("Language", "JP")]
         [InlineData("params", "FR")]
-        public void Job3_LanguageFromRegistryParamsOrCulture(string source, string lang)
+        public void LanguageFromRegistryParamsOrCulture(string source, string lang)
         {
             Machine m = new Machine("older");
             m.SetEnv("LANG", "de_DE.UTF-8");
@@ -150,7 +150,7 @@ namespace SSRSeqDlgs.Tests
         [InlineData("installed", "", "DlgMaintenanceType DlgChooseCustom DlgBEInstallReady DlgInstallProg DlgInstallComplete")]
         [InlineData("older", "", "DlgInstallProg DlgInstallComplete")]
         [InlineData("installed", "/UNINSTALL:", "DlgRemoveData DlgInstallProg DlgInstallComplete")]
-        public void Job4_PageSequenceForModeAndSwitches(string state, string extra, string pages)
+        public void PageSequenceForModeAndSwitches(string state, string extra, string pages)
         {
             Machine m = new Machine(state);
             Assert.Equal(0, m.Run(extra == "" ? new[] { "/S:" } : new[] { "/S:", extra }));
@@ -158,7 +158,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job7_NoConsoleServiceOrBrowserIsRefused()
+        public void NoConsoleServiceOrBrowserIsRefused()
         {
             Machine m = new Machine("installed");
             foreach (string f in new[] { "FeatureConsole", "FeatureAgent", "FeatureBrowser" })

@@ -34,7 +34,7 @@ namespace SSRSeqDlgs.Tests
         [Theory]
         [InlineData("SETUP CANCELLED", null, "-1")]
         [InlineData("SEE ERROR DETAILS AT ", "1603", null)]
-        public void Job11_CompletePageShowsFailureAndCancel(string text, string retval, string failedId)
+        public void CompletePageShowsFailureAndCancel(string text, string retval, string failedId)
         {
             SharedData sd = new SharedData();
             sd.SetString("/UNINSTALL:", "");
@@ -48,7 +48,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job11_CompleteChoicesDecideTheSurvey()
+        public void CompleteChoicesDecideTheSurvey()
         {
             SharedData sd = Installed();
             sd.SetBool("BOOL_BER_INSTALL_REBOOT", true);
@@ -80,7 +80,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job12_SurveyScalesRefuseTypedTextAndSaveScores()
+        public void SurveyScalesRefuseTypedTextAndSaveScores()
         {
             SharedData sd = Installed();
             DlgSSRSurvery survey = new DlgSSRSurvery();
@@ -104,7 +104,7 @@ namespace SSRSeqDlgs.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void Slips3And4_ParticipationFollowsSkipAndCommentsKeep250(bool skip)
+        public void ParticipationFollowsSkipAndCommentsKeep250(bool skip)
         {
             SharedData sd = Installed();
             DlgSSRSurvery survey = new DlgSSRSurvery();
@@ -128,7 +128,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job13_SurveyNextPostsEveryTelemetryItem()
+        public void SurveyNextPostsEveryTelemetryItem()
         {
             SSRSeqDlgsSeq seq;
             SharedData sd = Pages.Maintenance(out seq);
@@ -152,7 +152,7 @@ namespace SSRSeqDlgs.Tests
         }
 
         [Fact]
-        public void Job13_UnsentTelemetryIsKeptUnlessRemoving()
+        public void UnsentTelemetryIsKeptUnlessRemoving()
         {
             SSRSeqDlgsSeq seq;
             SharedData sd = Pages.Maintenance(out seq);
